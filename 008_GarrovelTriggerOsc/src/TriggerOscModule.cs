@@ -1,0 +1,21 @@
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Modularity;
+
+namespace Garrovel.TriggerOsc
+{
+    public partial class TriggerOscModule : IModule
+    {
+        /// <summary>
+        /// Neither the container nor the event aggregator is used here; the module registers
+        /// nothing and does no start-up work.
+        /// </summary>
+        public TriggerOscModule(IContainerExtension container, IEventAggregator eventAggregator)
+        {
+        }
+
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+        }
+    }
+}
