@@ -92,7 +92,7 @@ namespace Garrovel.BlackBoxAgent
                 // Clears the module, the file index and both progress and result tables, so a
                 // later ReadData for the same module returns false until StartData runs again.
                 this.CancelReadData(moduleGuid, fileIndex);
-                ProjectEventAgentContainer.BlackBoxEventAgent.OnStopData(this._moduleGuid, fileIndex);
+                ProjectEventAgentContainer.BlackBoxEventAgent.OnStopData(moduleGuid, fileIndex);
             }
             return result;
         }
@@ -401,7 +401,8 @@ namespace Garrovel.BlackBoxAgent
         }
 
         /// <summary>
-        /// Merges only when every frame of the run succeeded.
+        /// Merges and parses only when every frame of the run succeeded; the values go to the
+        /// listeners with the finished result.
         /// </summary>
         private void ParseData(string moduleGuid, int fileIndex)
         {
@@ -410,7 +411,8 @@ namespace Garrovel.BlackBoxAgent
                 var moduleResult = this._readFileIndexResultCollection[moduleGuid];
                 if (moduleResult != null && moduleResult.State)
                 {
-                    MergePacketData();
+                    var dataArray = MergePacketData();
+                    if (dataArray != null) moduleResult.Values = ParseData(dataArray);
                 }
             }
         }
@@ -577,7 +579,7 @@ namespace Garrovel.BlackBoxAgent
                 //停止黑匣子索引
                 _isReadingFileIndex = false;
                 this.CancelReadFileIndex(moduleGuid);
-                ProjectEventAgentContainer.BlackBoxEventAgent.OnStopFileIndex(this._moduleGuid);
+                ProjectEventAgentContainer.BlackBoxEventAgent.OnStopFileIndex(moduleGuid);
             }
             return result;
         }
@@ -823,7 +825,8 @@ namespace Garrovel.BlackBoxAgent
                 if (readdataModuleResult != null && readdataModuleResult.State)
                 {
                     //2 组合数据
-                    MergeFileIndexPacketData();
+                    var dataArray = MergeFileIndexPacketData();
+                    if (dataArray != null) readdataModuleResult.Values = ParseFileIndex(dataArray);
                 }
             }
         }

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace Garrovel.ConfigData
+{
+    /// <summary>
+    /// One drive model of the device description, found by its electronic tag.
+    /// </summary>
+    public class DeviceInfo
+    {
+        public string ElectronicTag { get; set; }
+        public string Version { get; set; }
+        public List<FunctionParam> FunctionVariables { get; set; } = new List<FunctionParam>();
+    }
+}

@@ -1,0 +1,12 @@
+using Garrovel.ConfigData;
+
+namespace Garrovel.ProjectInterface
+{
+    /// <summary>
+    /// The device description: what each drive model, found by its electronic tag, holds.
+    /// </summary>
+    public interface IDeviceInfoAgent
+    {
+        DeviceInfo GetDeviceInfo(string electronicTag);
+    }
+}

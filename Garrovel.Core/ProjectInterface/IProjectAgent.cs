@@ -1,0 +1,15 @@
+using Garrovel.ProjectData;
+
+namespace Garrovel.ProjectInterface
+{
+    /// <summary>
+    /// The opened project and the agents that work on its modules.
+    /// </summary>
+    public interface IProjectAgent
+    {
+        Project Project { get; }
+        IModuleAgent ModuleAgent { get; }
+        IDriveAgent DriveAgent { get; }
+        IBlackBoxAgent BlackBoxAgent { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using Garrovel.ProjectInterface;
+
+namespace Garrovel.BootInfoAgent
+{
+    public static class BootInfoAgentContainer
+    {
+        public static IDeviceInfoAgent DeviceInfoAgent { get; internal set; }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Garrovel.ConfigData;
+using Garrovel.ProjectInterface;
+
+namespace Garrovel.BootInfoAgent
+{
+    /// <summary>
+    /// Reads the device description that ships in this assembly (DeviceDescription.json).
+    /// </summary>
+    public class DeviceInfoAgent : IDeviceInfoAgent
+    {
+        private class DeviceDescription
+        {
+            public List<DeviceInfo> Devices { get; set; } = new List<DeviceInfo>();
+        }
+
+        private readonly IDictionary<string, DeviceInfo> _devices;
+
+        public DeviceInfoAgent()
+        {
+            using var stream = typeof(DeviceInfoAgent).Assembly.GetManifestResourceStream("DeviceDescription.json");
+            var options = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() } };
+            var description = JsonSerializer.Deserialize<DeviceDescription>(stream, options);
+            _devices = description.Devices.ToDictionary(d => d.ElectronicTag);
+        }
+
+        public DeviceInfo GetDeviceInfo(string electronicTag)
+        {
+            return electronicTag != null && _devices.TryGetValue(electronicTag, out var device) ? device : null;
+        }
+    }
+}

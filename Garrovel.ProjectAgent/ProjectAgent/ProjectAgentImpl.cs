@@ -1,0 +1,13 @@
+using Garrovel.ProjectData;
+using Garrovel.ProjectInterface;
+
+namespace Garrovel.ProjectAgent
+{
+    public class ProjectAgentImpl : IProjectAgent
+    {
+        public Project Project { get; set; }
+        public IModuleAgent ModuleAgent { get; set; }
+        public IDriveAgent DriveAgent { get; set; }
+        public IBlackBoxAgent BlackBoxAgent { get; set; }
+    }
+}
