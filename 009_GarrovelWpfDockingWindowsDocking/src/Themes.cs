@@ -23,10 +23,12 @@ namespace Garrovel.WpfDocking.Windows.Docking
             {
                 Source = themeSource,
             };
+            Application.Current.Resources.MergedDictionaries.Add(_sCurrentTheme);
         }
 
         public static void Reset()
         {
+            Application.Current.Resources.MergedDictionaries.Remove(_sCurrentTheme);
            _sCurrentTheme = null;
         }
     }

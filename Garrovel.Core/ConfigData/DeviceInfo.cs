@@ -10,5 +10,7 @@ namespace Garrovel.ConfigData
         public string ElectronicTag { get; set; }
         public string Version { get; set; }
         public List<FunctionParam> FunctionVariables { get; set; } = new List<FunctionParam>();
+        public List<string> FunctionPoints { get; set; } = new List<string>();
+        public List<OscChannel> OscChannels { get; set; } = new List<OscChannel>();
     }
 }

@@ -16,6 +16,8 @@ namespace Garrovel.ProjectData
         public string Directory { get; }
 
         public string GetModuleDir() => this.GetDir("Module");
+        public string GetOscConfigDir() => this.GetDir("Osc");
+        public string GetContinuousDataDir() => this.GetDir("ContinuousData");
 
         private string GetDir(string name)
         {

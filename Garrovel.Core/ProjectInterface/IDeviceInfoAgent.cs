@@ -8,5 +8,6 @@ namespace Garrovel.ProjectInterface
     public interface IDeviceInfoAgent
     {
         DeviceInfo GetDeviceInfo(string electronicTag);
+        OscChannel GetOscChannel(string electronicTag, int channelId);
     }
 }

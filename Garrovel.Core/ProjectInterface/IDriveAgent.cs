@@ -3,7 +3,8 @@ using Garrovel.ProjectData;
 namespace Garrovel.ProjectInterface
 {
     /// <summary>
-    /// The drive: its registers, and its recorder frames, whose replies go to BlackBoxAgent.
+    /// The drive: its registers, its recorder frames, whose replies go to BlackBoxAgent, and its
+    /// continuous capture.
     /// </summary>
     public interface IDriveAgent
     {
@@ -17,5 +18,8 @@ namespace Garrovel.ProjectInterface
         bool AsyncReadBlackBoxData(string moduleGuid, int fileIndex, int frameIndex);
         int SyncReadBlackBoxFileIndexFrameCount(string moduleGuid);
         bool AsyncReadBlackBoxFileIndex(string moduleGuid, int frameIndex);
+
+        bool StartContinuousOsc(string moduleGuid);
+        bool StopContinuousOsc(string moduleGuid);
     }
 }

@@ -11,5 +11,6 @@ namespace Garrovel.ProjectInterface
         IModuleAgent ModuleAgent { get; }
         IDriveAgent DriveAgent { get; }
         IBlackBoxAgent BlackBoxAgent { get; }
+        IContinuousOscAgent ContinuousOscAgent { get; }
     }
 }

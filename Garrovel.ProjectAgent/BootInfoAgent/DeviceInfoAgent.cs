@@ -31,5 +31,10 @@ namespace Garrovel.BootInfoAgent
         {
             return electronicTag != null && _devices.TryGetValue(electronicTag, out var device) ? device : null;
         }
+
+        public OscChannel GetOscChannel(string electronicTag, int channelId)
+        {
+            return GetDeviceInfo(electronicTag)?.OscChannels.FirstOrDefault(c => c.Id == channelId);
+        }
     }
 }

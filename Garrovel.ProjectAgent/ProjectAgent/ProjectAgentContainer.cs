@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using Garrovel.BlackBoxAgent;
 using Garrovel.BootInfoAgent;
+using Garrovel.FunctionPointAgent;
 using Garrovel.ProjectData;
 using Garrovel.ProjectInterface;
 
@@ -46,8 +47,10 @@ namespace Garrovel.ProjectAgent
                 BlackBoxAgent = BlackBoxAgentFactory.CreateBlackBoxAgent(),
             };
             agent.BlackBoxAgent.Initialize(agent.ModuleAgent, driveAgent);
+            agent.ContinuousOscAgent = new ContinuousOscAgent(agent.Project, agent.ModuleAgent, deviceInfoAgent, driveAgent);
             driveAgent.BlackBoxAgent = agent.BlackBoxAgent;
             ProjectAgent = agent;
+            FunctionPointAgentContainer.FunctionPointAgent = new FunctionPointAgentImpl(agent.ModuleAgent, deviceInfoAgent);
 
             foreach (var module in projectFile.Modules) module.IsOnline = driveAgent.Connect(module.Guid);
             return agent;

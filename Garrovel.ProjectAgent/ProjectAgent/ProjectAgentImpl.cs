@@ -9,5 +9,6 @@ namespace Garrovel.ProjectAgent
         public IModuleAgent ModuleAgent { get; set; }
         public IDriveAgent DriveAgent { get; set; }
         public IBlackBoxAgent BlackBoxAgent { get; set; }
+        public IContinuousOscAgent ContinuousOscAgent { get; set; }
     }
 }

@@ -31,6 +31,7 @@ namespace Garrovel.SimulatedDrive
             public readonly ConcurrentDictionary<uint, double> Registers = new ConcurrentDictionary<uint, double>();
             public readonly List<Recording> Recordings = new List<Recording>();
             public Module Module;
+            public volatile bool ContinuousOscRunning;
         }
 
         private readonly ConcurrentDictionary<string, Axis> _axes = new ConcurrentDictionary<string, Axis>();
@@ -112,6 +113,19 @@ namespace Garrovel.SimulatedDrive
                 if (frame != null) BlackBoxAgent?.OnUpdateReadFileIndexInfo(moduleGuid, frameIndex, frame);
                 else BlackBoxAgent?.OnUpdateReadFileIndexErrorInfo(moduleGuid, frameIndex, $"Index frame {frameIndex} does not exist.");
             });
+            return true;
+        }
+
+        public bool StartContinuousOsc(string moduleGuid) => SetContinuousOsc(moduleGuid, true);
+
+        public bool StopContinuousOsc(string moduleGuid) => SetContinuousOsc(moduleGuid, false);
+
+        public bool IsContinuousOscRunning(string moduleGuid) => _axes.TryGetValue(moduleGuid, out var axis) && axis.ContinuousOscRunning;
+
+        private bool SetContinuousOsc(string moduleGuid, bool running)
+        {
+            if (!_axes.TryGetValue(moduleGuid, out var axis)) return false;
+            axis.ContinuousOscRunning = running;
             return true;
         }
 

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Garrovel.WpfDocking.Windows.Docking
+{
+    /// <summary>
+    /// The window holding a floating DockItem's content.
+    /// </summary>
+    public class FloatingWindow : Window
+    {
+    }
+}

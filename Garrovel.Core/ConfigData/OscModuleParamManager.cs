@@ -1,0 +1,9 @@
+namespace Garrovel.ConfigData
+{
+    /// <summary>
+    /// The capture settings the continuous oscilloscope's dialog starts a capture with.
+    /// </summary>
+    public class OscModuleParamManager
+    {
+    }
+}
