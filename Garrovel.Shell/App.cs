@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using Garrovel.FunctionPointAgent;
+using Garrovel.ProjectAgent;
+using Garrovel.UILibrary;
+using Prism.Ioc;
+using Prism.Modularity;
+
+namespace Garrovel.Shell
+{
+    /// <summary>
+    /// The start: opens the sample project on the simulated drive, loads the page modules and
+    /// shows, in one window, each registered page that a project module has as a function point.
+    /// </summary>
+    public class App : Application
+    {
+        // The page modules; a module's RegisterTypes registers its page by type.
+        private static readonly Type[] ModuleTypes =
+        {
+        };
+
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            var projectAgent = ProjectAgentContainer.OpenProject(
+                Path.Combine(AppContext.BaseDirectory, "SampleProject"), new SimulatedDrive.SimulatedDrive());
+
+            var container = new ContainerExtension();
+            var modules = ModuleTypes.Select(t => (IModule)container.Resolve(t)).ToList();
+            modules.ForEach(m => m.RegisterTypes(container));
+            modules.ForEach(m => m.OnInitialized(container));
+
+            var pageTypes = ModuleTypes.SelectMany(t => t.Assembly.GetTypes())
+                .Where(t => typeof(ModulePageView).IsAssignableFrom(t) && container.IsRegistered(t)
+                    && t.GetCustomAttribute<PagePropertyAttribute>() != null)
+                .ToList();
+
+            var tabs = new TabControl();
+            var window = new Window { Title = projectAgent.Project.Name, Content = tabs, Width = 1200, Height = 800 };
+            var pages = new List<(ModulePageView Page, string ModuleGuid)>();
+            foreach (var module in projectAgent.ModuleAgent.GetModules())
+            {
+                foreach (var pageType in pageTypes.Where(t => FunctionPointAgentContainer.FunctionPointAgent.HasFunctionPoint(
+                    module.Guid, t.GetCustomAttribute<PagePropertyAttribute>().PageId)))
+                {
+                    var page = (ModulePageView)container.Resolve(pageType);
+                    tabs.Items.Add(new TabItem { Header = module.Name + " - " + pageType.Name, Content = page });
+                    pages.Add((page, module.Guid));
+                }
+            }
+
+            window.Closed += (s, args) => pages.ForEach(p => p.Page.OnClosed());
+            window.Show();
+            pages.ForEach(p => p.Page.OnLoadPage(p.ModuleGuid));
+        }
+    }
+}

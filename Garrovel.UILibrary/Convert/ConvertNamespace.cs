@@ -1,0 +1,8 @@
+namespace Garrovel.UILibrary.Convert
+{
+    // Pages import Garrovel.UILibrary.Convert but use none of its members yet; this only makes
+    // the namespace exist.
+    internal static class ConvertNamespace
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Garrovel.UILibrary
+{
+    public enum EventType
+    {
+        Require,
+        Request,
+        Info,
+        Notice,
+        ModuleLoadTrend
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+namespace Garrovel.UILibrary
+{
+    public static class UIUtility
+    {
+        /// <summary>
+        /// The element itself or its nearest ancestor of type T (visual tree; content elements
+        /// such as a Run go up through their logical parent), or null.
+        /// </summary>
+        public static T GetParentObject<T>(DependencyObject obj) where T : DependencyObject
+        {
+            while (obj != null && !(obj is T))
+            {
+                obj = obj is Visual || obj is Visual3D ? VisualTreeHelper.GetParent(obj) : LogicalTreeHelper.GetParent(obj);
+            }
+            return (T)obj;
+        }
+
+        public static T FindAncestor<T>(DependencyObject obj) where T : DependencyObject
+        {
+            return GetParentObject<T>(obj);
+        }
+    }
+}
