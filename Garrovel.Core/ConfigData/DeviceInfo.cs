@@ -12,5 +12,7 @@ namespace Garrovel.ConfigData
         public List<FunctionParam> FunctionVariables { get; set; } = new List<FunctionParam>();
         public List<string> FunctionPoints { get; set; } = new List<string>();
         public List<OscChannel> OscChannels { get; set; } = new List<OscChannel>();
+        public List<ParameterGroup> ParameterGroups { get; set; } = new List<ParameterGroup>();
+        public List<Parameter> Parameters { get; set; } = new List<Parameter>();
     }
 }

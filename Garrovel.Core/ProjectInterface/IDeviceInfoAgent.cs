@@ -9,5 +9,6 @@ namespace Garrovel.ProjectInterface
     {
         DeviceInfo GetDeviceInfo(string electronicTag);
         OscChannel GetOscChannel(string electronicTag, int channelId);
+        bool ModifyParameterShowType(string electronicTag, string version, uint address, ShowType showType);
     }
 }

@@ -12,5 +12,7 @@ namespace Garrovel.ProjectInterface
         IDriveAgent DriveAgent { get; }
         IBlackBoxAgent BlackBoxAgent { get; }
         IContinuousOscAgent ContinuousOscAgent { get; }
+        IVarManagerAgent VarManagerAgent { get; }
+        ICustomVarGroupManagerAgent CustomVarGroupManagerAgent { get; }
     }
 }

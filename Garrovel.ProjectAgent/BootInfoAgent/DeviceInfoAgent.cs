@@ -36,5 +36,17 @@ namespace Garrovel.BootInfoAgent
         {
             return GetDeviceInfo(electronicTag)?.OscChannels.FirstOrDefault(c => c.Id == channelId);
         }
+
+        /// <summary>
+        /// Keeps the new display type of the drive model's parameters at the address.
+        /// </summary>
+        public bool ModifyParameterShowType(string electronicTag, string version, uint address, ShowType showType)
+        {
+            var device = GetDeviceInfo(electronicTag);
+            if (device == null || device.Version != version) return false;
+            var parameters = device.Parameters.Where(p => p.Address == address).ToList();
+            parameters.ForEach(p => p.ShowType = showType);
+            return parameters.Any();
+        }
     }
 }

@@ -48,6 +48,8 @@ namespace Garrovel.ProjectAgent
             };
             agent.BlackBoxAgent.Initialize(agent.ModuleAgent, driveAgent);
             agent.ContinuousOscAgent = new ContinuousOscAgent(agent.Project, agent.ModuleAgent, deviceInfoAgent, driveAgent);
+            agent.VarManagerAgent = new VarManagerAgent(agent.ModuleAgent, deviceInfoAgent, driveAgent);
+            agent.CustomVarGroupManagerAgent = new CustomVarGroupManagerAgent(agent.Project.GetModuleDir());
             driveAgent.BlackBoxAgent = agent.BlackBoxAgent;
             ProjectAgent = agent;
             FunctionPointAgentContainer.FunctionPointAgent = new FunctionPointAgentImpl(agent.ModuleAgent, deviceInfoAgent);
