@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.Windows;
+using Garrovel.ConfigData;
+using Garrovel.ProjectData;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
@@ -22,6 +25,20 @@ namespace Garrovel.UILibrary
         public static T FindAncestor<T>(DependencyObject obj) where T : DependencyObject
         {
             return GetParentObject<T>(obj);
+        }
+
+        /// <summary>
+        /// The factory value as the parameter shows it.
+        /// </summary>
+        public static string ConvertFactoryValue(this Parameter parameter)
+        {
+            return double.TryParse(parameter.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var value)
+                ? Variable.ConvertToShowValue(parameter, value) : parameter.DefaultValue;
+        }
+
+        public static string ConvertToHexadecimal(uint value)
+        {
+            return "0x" + value.ToString("X4");
         }
     }
 }

@@ -55,14 +55,29 @@ namespace Garrovel.SimulatedDrive
         {
             var module = ProjectAgentContainer.ProjectAgent?.ModuleAgent.GetModule(moduleGuid);
             if (module == null) return false;
-            _axes[moduleGuid] = new Axis { Module = module };
+            var axis = _axes[moduleGuid] = new Axis { Module = module };
+            RestoreDefaults(axis);
             return true;
+        }
+
+        /// <summary>
+        /// The factory values: each parameter of the drive model holds its default value.
+        /// </summary>
+        private static void RestoreDefaults(Axis axis)
+        {
+            var deviceInfo = BootInfoAgent.BootInfoAgentContainer.DeviceInfoAgent?.GetDeviceInfo(axis.Module.ElectronicTag);
+            foreach (var parameter in deviceInfo?.Parameters ?? new List<ConfigData.Parameter>())
+            {
+                if (double.TryParse(parameter.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
+                    axis.Registers[parameter.Address] = value;
+            }
         }
 
         public ParamData SyncWriteVar(string moduleGuid, ParamData param)
         {
             if (!_axes.TryGetValue(moduleGuid, out var axis)) return null;
             axis.Registers[param.Address] = param.Value;
+            if (param.Address == Address(axis, "RestoreDefaultValue") && param.Value == 1) RestoreDefaults(axis);
             if (param.Address == Address(axis, "BlackBoxAgent_DataTrigger")) OnDataTrigger(axis, param.Value);
             if (param.Address == Address(axis, "BlackBoxAgent_FileIndexTrigger") && Address(axis, "BlackBoxAgent_FileIndexState") is uint indexState)
                 axis.Registers[indexState] = param.Value == 1 ? 2 : 0;
