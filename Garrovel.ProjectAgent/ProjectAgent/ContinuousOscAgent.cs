@@ -1,4 +1,5 @@
 using System.Linq;
+using Garrovel.CommonLibrary;
 using Garrovel.ConfigData;
 using Garrovel.OscContinuousHost;
 using Garrovel.ProjectData;
@@ -81,7 +82,7 @@ namespace Garrovel.ProjectAgent
         public bool HasPrivilege(string moduleGuid, PrivilegeType privilegeType)
         {
             var module = _moduleAgent.GetModule(moduleGuid);
-            return module != null && (int)module.UserType >= (int)privilegeType;
+            return module != null && UtilHelper.HasPrivilege(module.UserType, privilegeType);
         }
     }
 }
