@@ -22,6 +22,7 @@ namespace Garrovel.Shell
         // The page modules; a module's RegisterTypes registers its page by type.
         private static readonly Type[] ModuleTypes =
         {
+            typeof(MotorParam.MotorParamModule),
         };
 
         [STAThread]

@@ -23,6 +23,11 @@ namespace Garrovel.MotorParam
         public void OnInitialized(IContainerProvider containerProvider)
         {
         }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<MotorParamControl>();
+        }
     }
 
     /// <summary>

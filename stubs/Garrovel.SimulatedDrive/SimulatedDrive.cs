@@ -51,6 +51,11 @@ namespace Garrovel.SimulatedDrive
 
         public IBlackBoxAgent BlackBoxAgent { get; set; }
 
+        /// <summary>
+        /// When set, the motor encoder never answers a read or write request.
+        /// </summary>
+        public bool EncoderFails { get; set; }
+
         public bool Connect(string moduleGuid)
         {
             var module = ProjectAgentContainer.ProjectAgent?.ModuleAgent.GetModule(moduleGuid);
@@ -79,6 +84,9 @@ namespace Garrovel.SimulatedDrive
             axis.Registers[param.Address] = param.Value;
             if (param.Address == Address(axis, "RestoreDefaultValue") && param.Value == 1) RestoreDefaults(axis);
             if (param.Address == Address(axis, "BlackBoxAgent_DataTrigger")) OnDataTrigger(axis, param.Value);
+            // The motor encoder answers a read (1) or write (2) request with success (3) once done.
+            if (param.Address == Address(axis, "MotorEncoderStatus") && (param.Value == 1 || param.Value == 2) && !EncoderFails)
+                _replies.Add(() => axis.Registers[param.Address] = 3);
             if (param.Address == Address(axis, "BlackBoxAgent_FileIndexTrigger") && Address(axis, "BlackBoxAgent_FileIndexState") is uint indexState)
                 axis.Registers[indexState] = param.Value == 1 ? 2 : 0;
             return new ParamData { Address = param.Address, Value = param.Value };

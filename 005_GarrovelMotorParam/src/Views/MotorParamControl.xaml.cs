@@ -63,12 +63,12 @@ namespace Garrovel.MotorParam.Views
             if (DataContext is MotorParamControlViewModel viewModel)
             {
                 var newV = e.Row.Item as Variable;
+                viewModel.EditRow = newV;
                 // Rows already flagged as modified skip the check entirely and are neither
                 // cancelled nor marked checked.
                 if (!newV.IsModified)
                 {
                     var isFlag = true;
-                    viewModel.EditRow = newV;
                     // This column is exempt from the read-only check, so returning here lets even
                     // RO rows change it without marking them checked.
                     if (e.Column.Header.Equals("显示类型"))
