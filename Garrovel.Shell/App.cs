@@ -10,6 +10,7 @@ using Garrovel.ProjectAgent;
 using Garrovel.UILibrary;
 using Prism.Ioc;
 using Prism.Modularity;
+using Prism.Mvvm;
 
 namespace Garrovel.Shell
 {
@@ -23,6 +24,10 @@ namespace Garrovel.Shell
         private static readonly Type[] ModuleTypes =
         {
             typeof(MotorParam.MotorParamModule),
+            typeof(DataRecorder.DataRecorderModule),
+            typeof(EthercatCommunicationParam.EthercatCommunicationParamModule),
+            typeof(ParameterList.ParamListModule),
+            typeof(TriggerOsc.TriggerOscModule),
         };
 
         [STAThread]
@@ -38,6 +43,7 @@ namespace Garrovel.Shell
                 Path.Combine(AppContext.BaseDirectory, "SampleProject"), new SimulatedDrive.SimulatedDrive());
 
             var container = new ContainerExtension();
+            ViewModelLocationProvider.SetDefaultViewModelFactory(t => container.Resolve(t));
             var modules = ModuleTypes.Select(t => (IModule)container.Resolve(t)).ToList();
             modules.ForEach(m => m.RegisterTypes(container));
             modules.ForEach(m => m.OnInitialized(container));
@@ -59,6 +65,10 @@ namespace Garrovel.Shell
                     tabs.Items.Add(new TabItem { Header = module.Name + " - " + pageType.Name, Content = page });
                     pages.Add((page, module.Guid));
                 }
+                // FuncChartPage has no page id: each module shows it with its own CmdSourceViewModel.
+                var chartPage = new ModulePageView { Content = new FunctionChart.View.Pages.FuncChartPage(), DataContext = new FunctionChart.ViewModel.CmdSourceViewModel() };
+                tabs.Items.Add(new TabItem { Header = module.Name + " - FuncChartPage", Content = chartPage });
+                pages.Add((chartPage, module.Guid));
             }
 
             window.Closed += (s, args) => pages.ForEach(p => p.Page.OnClosed());

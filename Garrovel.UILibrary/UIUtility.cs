@@ -11,18 +11,19 @@ namespace Garrovel.UILibrary
     {
         /// <summary>
         /// The element itself or its nearest ancestor of type T (visual tree; content elements
-        /// such as a Run go up through their logical parent), or null.
+        /// such as a Run go up through their logical parent), or null. T has no DependencyObject
+        /// constraint: that would make the class, and its value conversions, load only with WPF.
         /// </summary>
-        public static T GetParentObject<T>(DependencyObject obj) where T : DependencyObject
+        public static T GetParentObject<T>(DependencyObject obj)
         {
             while (obj != null && !(obj is T))
             {
                 obj = obj is Visual || obj is Visual3D ? VisualTreeHelper.GetParent(obj) : LogicalTreeHelper.GetParent(obj);
             }
-            return (T)obj;
+            return (T)(object)obj;
         }
 
-        public static T FindAncestor<T>(DependencyObject obj) where T : DependencyObject
+        public static T FindAncestor<T>(DependencyObject obj)
         {
             return GetParentObject<T>(obj);
         }

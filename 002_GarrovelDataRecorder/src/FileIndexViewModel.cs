@@ -1,3 +1,4 @@
+using Garrovel.ProjectAgent;
 using Garrovel.ProjectData;
 using Garrovel.ProjectEventAgent;
 using Garrovel.UILibrary;
@@ -25,7 +26,7 @@ namespace Garrovel.DataRecorder
         /// <summary>
         /// Data files named in the index are resolved relative to the directory of this file.
         /// </summary>
-        private readonly string _fileName = @"D:\Test\BlackBoxData\Continuous\index.dat";
+        private readonly string _fileName = Path.Combine(ProjectAgentContainer.ProjectAgent.Project.GetContinuousDataDir(), "index.dat");
         #endregion
 
         #region Constructor

@@ -149,12 +149,61 @@ namespace Garrovel.DataRecorder
             }
         }
 
+        /// <summary>
+        /// Reads the recorder settings of each listed module from its drive. The interval and count
+        /// shown are the first module's; each module's selection is rebuilt from its channel ids.
+        /// </summary>
         private void OnRead()
         {
+            var varManagerAgent = ProjectAgentContainer.ProjectAgent.VarManagerAgent;
+            var hasSamplingValues = false;
+            foreach (var moduleItem in AllChannelItems.OfType<ModuleGroupItem>())
+            {
+                var guid = moduleItem.ModuleGuid;
+                if (!Constant.Channels.Prepend(Constant.SamplingCount).Prepend(Constant.SamplingInterval).All(id => varManagerAgent.ReadFunctionVar(guid, id, false)))
+                {
+                    continue;
+                }
+
+                if (!hasSamplingValues)
+                {
+                    SamplingInterval = (int)varManagerAgent.GetFunctionVariable(guid, Constant.SamplingInterval).Value;
+                    SamplingCount = (int)varManagerAgent.GetFunctionVariable(guid, Constant.SamplingCount).Value;
+                    hasSamplingValues = true;
+                }
+
+                RemoveChannelItem(GetSelectedChannelItem(moduleItem));
+                foreach (var id in Constant.Channels)
+                {
+                    var channelId = (int)varManagerAgent.GetFunctionVariable(guid, id).Value;
+                    var leafItem = moduleItem.Items.OfType<LeafChannelItem>().FirstOrDefault(item => item.ChannelId == channelId);
+                    if (CanAddChannelItem(leafItem))
+                    {
+                        AddChannelItem(leafItem);
+                    }
+                }
+            }
         }
 
+        /// <summary>
+        /// Writes the interval, the count and the module's selected channel ids (0 for the unused
+        /// ones) to the drive of each listed module.
+        /// </summary>
         private void OnWrite()
         {
+            var varManagerAgent = ProjectAgentContainer.ProjectAgent.VarManagerAgent;
+            foreach (var moduleItem in AllChannelItems.OfType<ModuleGroupItem>())
+            {
+                var guid = moduleItem.ModuleGuid;
+                var selectedItem = GetSelectedChannelItem(moduleItem) as ModuleGroupItem;
+                var channelIds = selectedItem?.Items.OfType<LeafChannelItem>().Select(item => item.ChannelId).ToArray() ?? [];
+                varManagerAgent.WriteFunctionVar(guid, Constant.SamplingInterval, SamplingInterval, false);
+                varManagerAgent.WriteFunctionVar(guid, Constant.SamplingCount, SamplingCount, false);
+                for (var i = 0; i < Constant.MaxChannelCount; i++)
+                {
+                    varManagerAgent.WriteFunctionVar(guid, Constant.Channels[i], i < channelIds.Length ? channelIds[i] : 0, false);
+                }
+            }
         }
 
         private void OnClear()

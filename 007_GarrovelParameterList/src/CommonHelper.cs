@@ -52,6 +52,9 @@ namespace Garrovel.ParameterList
         public static string ItemHeader_CreateArray = Translator.Translate("ParameterList_CreateArray");
         public static string ItemHeader_Add_1 = Translator.Translate("ParameterList_AddCustomGroup");
 
+        //the header of the display type column, which the page compares with
+        public static string ShowTypeHeader = Translator.Translate("ParameterList_ShowType");
+
         //the title context of value list
         public static string OverlayString = Translator.Translate("ParameterList_Overlay");
         public static string InlineString = Translator.Translate("ParameterList_Inline");

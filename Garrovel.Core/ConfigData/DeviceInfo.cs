@@ -9,6 +9,9 @@ namespace Garrovel.ConfigData
     {
         public string ElectronicTag { get; set; }
         public string Version { get; set; }
+        public ProductInfo ProductLine { get; set; }
+        public ProductInfo ProductModel { get; set; }
+        public ProductInfo ProductSeries { get; set; }
         public List<FunctionParam> FunctionVariables { get; set; } = new List<FunctionParam>();
         public List<string> FunctionPoints { get; set; } = new List<string>();
         public List<OscChannel> OscChannels { get; set; } = new List<OscChannel>();

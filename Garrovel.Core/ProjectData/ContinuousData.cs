@@ -7,5 +7,11 @@ namespace Garrovel.ProjectData
     {
         public string ElectronicTag { get; set; }
         public int[] ChannelIds { get; set; }
+        public int SamplingInterval { get; set; }
+
+        /// <summary>
+        /// The recorded values, sample by sample, one for each channel in ChannelIds order.
+        /// </summary>
+        public double[] Values { get; set; }
     }
 }

@@ -15,5 +15,7 @@ namespace Garrovel.ProjectData
         public bool IsOnline { get; set; }
         public UserType UserType { get; set; }
         public FunctionVariableManager FunctionVariableManager { get; set; }
+        public TriggerInfo TriggerInfo { get; set; }
+        public bool IsModified { get; set; }
     }
 }

@@ -18,6 +18,7 @@ namespace Garrovel.ProjectData
         public string GetModuleDir() => this.GetDir("Module");
         public string GetOscConfigDir() => this.GetDir("Osc");
         public string GetContinuousDataDir() => this.GetDir("ContinuousData");
+        public string GetTriggerDir() => this.GetDir("Trigger");
 
         private string GetDir(string name)
         {

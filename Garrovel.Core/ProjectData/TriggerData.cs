@@ -11,5 +11,7 @@ namespace Garrovel.ProjectData
         public double SamplingFrequency { get; set; }
         public string ElectronicTag { get; set; }
         public int[] ChannelIds { get; set; }
+        public ConditionCollection ConditionCollection { get; set; }
+        public double[] Values { get; set; }
     }
 }

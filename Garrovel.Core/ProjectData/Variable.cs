@@ -26,6 +26,7 @@ namespace Garrovel.ProjectData
         {
             this.Parameter = parameter;
             this.Value = double.TryParse(parameter.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : 0;
+            if (this.IsString) this.StringValue = parameter.DefaultValue ?? string.Empty;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -3,8 +3,8 @@ using Garrovel.ProjectData;
 namespace Garrovel.ProjectInterface
 {
     /// <summary>
-    /// The drive: its registers, its recorder frames, whose replies go to BlackBoxAgent, and its
-    /// continuous capture.
+    /// The drive: its registers, its recorder frames, whose replies go to BlackBoxAgent, its
+    /// continuous capture, and the frames of its trigger capture.
     /// </summary>
     public interface IDriveAgent
     {
@@ -21,5 +21,8 @@ namespace Garrovel.ProjectInterface
 
         bool StartContinuousOsc(string moduleGuid);
         bool StopContinuousOsc(string moduleGuid);
+
+        int SyncReadTriggerDataFrameCount(string moduleGuid);
+        byte[] SyncReadTriggerDataFrame(string moduleGuid, int frameIndex);
     }
 }

@@ -12,6 +12,7 @@ namespace Garrovel.ProjectInterface
         IDriveAgent DriveAgent { get; }
         IBlackBoxAgent BlackBoxAgent { get; }
         IContinuousOscAgent ContinuousOscAgent { get; }
+        ITriggerAgent TriggerOscAgent { get; }
         IVarManagerAgent VarManagerAgent { get; }
         ICustomVarGroupManagerAgent CustomVarGroupManagerAgent { get; }
     }

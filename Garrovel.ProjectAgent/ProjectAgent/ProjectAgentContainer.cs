@@ -30,6 +30,7 @@ namespace Garrovel.ProjectAgent
             ProjectAgent?.BlackBoxAgent.Release();
             var deviceInfoAgent = new DeviceInfoAgent();
             BootInfoAgentContainer.DeviceInfoAgent = deviceInfoAgent;
+            BootInfoAgentContainer.BootInfoAgent = new BootInfoAgentImpl(deviceInfoAgent);
 
             var projectFile = JsonSerializer.Deserialize<ProjectFile>(File.ReadAllText(Path.Combine(projectDir, "Project.json")));
             foreach (var module in projectFile.Modules)
@@ -48,6 +49,7 @@ namespace Garrovel.ProjectAgent
             };
             agent.BlackBoxAgent.Initialize(agent.ModuleAgent, driveAgent);
             agent.ContinuousOscAgent = new ContinuousOscAgent(agent.Project, agent.ModuleAgent, deviceInfoAgent, driveAgent);
+            agent.TriggerOscAgent = new TriggerOscAgent(agent.ModuleAgent, deviceInfoAgent, driveAgent);
             agent.VarManagerAgent = new VarManagerAgent(agent.ModuleAgent, deviceInfoAgent, driveAgent);
             agent.CustomVarGroupManagerAgent = new CustomVarGroupManagerAgent(agent.Project.GetModuleDir());
             driveAgent.BlackBoxAgent = agent.BlackBoxAgent;

@@ -10,6 +10,7 @@ namespace Garrovel.ProjectAgent
         public IDriveAgent DriveAgent { get; set; }
         public IBlackBoxAgent BlackBoxAgent { get; set; }
         public IContinuousOscAgent ContinuousOscAgent { get; set; }
+        public ITriggerAgent TriggerOscAgent { get; set; }
         public IVarManagerAgent VarManagerAgent { get; set; }
         public ICustomVarGroupManagerAgent CustomVarGroupManagerAgent { get; set; }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the servo drive (a device, not rebuilt here): registers in memory by address, the
-// data recorder (black box) recording its own register values, and replies on its own thread.
+// data recorder (black box) recording its own register values, the trigger capture of its own
+// register values when the trigger condition holds, and replies on its own thread.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,6 +15,9 @@ namespace Garrovel.SimulatedDrive
     public class SimulatedDrive : IDriveAgent
     {
         private const int FrameSize = 64;
+        private const double TriggerMinInterval = 62.5;
+        private const int TriggerMaxChannelCount = 8;
+        private const int TriggerSamplingCount = 32;
 
         private class Recording
         {
@@ -32,6 +36,13 @@ namespace Garrovel.SimulatedDrive
             public readonly List<Recording> Recordings = new List<Recording>();
             public Module Module;
             public volatile bool ContinuousOscRunning;
+            public TriggerCapture Trigger = new TriggerCapture();
+        }
+
+        private class TriggerCapture
+        {
+            public volatile bool Armed;
+            public byte[] Data;
         }
 
         private readonly ConcurrentDictionary<string, Axis> _axes = new ConcurrentDictionary<string, Axis>();
@@ -41,13 +52,6 @@ namespace Garrovel.SimulatedDrive
         {
             new Thread(() => { foreach (var reply in _replies.GetConsumingEnumerable()) reply(); }) { IsBackground = true }.Start();
         }
-
-        /// <summary>
-        /// The registers a recording samples, in this order, once every SamplingInterval ms.
-        /// </summary>
-        public IList<uint> RecordedAddresses { get; set; } = new List<uint>();
-        public int SamplingInterval { get; set; } = 5;
-        public int SamplingCount { get; set; } = 32;
 
         public IBlackBoxAgent BlackBoxAgent { get; set; }
 
@@ -62,6 +66,8 @@ namespace Garrovel.SimulatedDrive
             if (module == null) return false;
             var axis = _axes[moduleGuid] = new Axis { Module = module };
             RestoreDefaults(axis);
+            if (Address(axis, "TriggerOsc_MinInterval") is uint minInterval) axis.Registers[minInterval] = TriggerMinInterval;
+            if (Address(axis, "TriggerOsc_MaxChannelCount") is uint maxChannelCount) axis.Registers[maxChannelCount] = TriggerMaxChannelCount;
             return true;
         }
 
@@ -84,6 +90,7 @@ namespace Garrovel.SimulatedDrive
             axis.Registers[param.Address] = param.Value;
             if (param.Address == Address(axis, "RestoreDefaultValue") && param.Value == 1) RestoreDefaults(axis);
             if (param.Address == Address(axis, "BlackBoxAgent_DataTrigger")) OnDataTrigger(axis, param.Value);
+            if (param.Address == Address(axis, "TriggerOsc_Trigger")) OnTrigger(axis, param.Value);
             // The motor encoder answers a read (1) or write (2) request with success (3) once done.
             if (param.Address == Address(axis, "MotorEncoderStatus") && (param.Value == 1 || param.Value == 2) && !EncoderFails)
                 _replies.Add(() => axis.Registers[param.Address] = 3);
@@ -152,6 +159,80 @@ namespace Garrovel.SimulatedDrive
             return true;
         }
 
+        public int SyncReadTriggerDataFrameCount(string moduleGuid)
+        {
+            return _axes.TryGetValue(moduleGuid, out var axis) && axis.Trigger.Data is byte[] data ? FrameCount(data.Length) : 0;
+        }
+
+        public byte[] SyncReadTriggerDataFrame(string moduleGuid, int frameIndex)
+        {
+            return _axes.TryGetValue(moduleGuid, out var axis) && axis.Trigger.Data is byte[] data ? Frame(data, data.Length, frameIndex) : null;
+        }
+
+        /// <summary>
+        /// 1 arms the trigger (state 1) and drops the last capture; 0 disarms it (state 0).
+        /// </summary>
+        private void OnTrigger(Axis axis, double value)
+        {
+            var state = Address(axis, "TriggerOsc_State") ?? 0;
+            axis.Trigger.Armed = false;
+            axis.Registers[state] = 0;
+            if (value != 1) return;
+            var capture = axis.Trigger = new TriggerCapture { Armed = true };
+            axis.Registers[state] = 1;
+            new Thread(() => CaptureTrigger(axis, capture, state)) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Samples the TriggerOsc_Channel registers' channels every SamplingCoeff ms into a window of
+        /// TriggerSamplingCount samples (4-byte floats, channel by channel a sample), PreTrigger % of them
+        /// before the sample at which the condition holds; the full window sets the state to 2.
+        /// </summary>
+        private void CaptureTrigger(Axis axis, TriggerCapture capture, uint state)
+        {
+            double Get(string id) => Address(axis, id) is uint address ? axis.Registers.GetValueOrDefault(address) : 0;
+            double Channel(int id) => BootInfoAgent.BootInfoAgentContainer.DeviceInfoAgent.GetOscChannel(axis.Module.ElectronicTag, id) is ConfigData.OscChannel channel ? axis.Registers.GetValueOrDefault(channel.Address) : 0;
+            bool Holds(string side)
+            {
+                var value = Channel((int)Get("TriggerOsc_Condition" + side + "Channel"));
+                var threshold = Get("TriggerOsc_Condition" + side + "Threshold");
+                switch ((int)Get("TriggerOsc_Condition" + side + "Type"))
+                {
+                    case 0: return value > threshold;
+                    case 1: return value < threshold;
+                    default: return value == threshold;
+                }
+            }
+            bool Condition()
+            {
+                switch ((int)Get("TriggerOsc_Relation"))
+                {
+                    case 0: return true;
+                    case 1: return Holds("A");
+                    case 2: return Holds("A") && Holds("B");
+                    default: return Holds("A") || Holds("B");
+                }
+            }
+
+            var channelIds = Enumerable.Range(1, TriggerMaxChannelCount).Select(i => (int)Get("TriggerOsc_Channel" + i)).Where(id => id != 0).ToArray();
+            var preCount = Math.Min(TriggerSamplingCount - 1, (int)(TriggerSamplingCount * Get("TriggerOsc_PreTrigger") / 100));
+            var window = new List<byte[]>();
+            var triggered = false;
+            while (capture.Armed)
+            {
+                triggered = triggered || Condition();
+                window.Add(channelIds.SelectMany(id => BitConverter.GetBytes((float)Channel(id))).ToArray());
+                if (!triggered && window.Count > preCount) window.RemoveAt(0);
+                if (triggered && window.Count == TriggerSamplingCount)
+                {
+                    capture.Data = window.SelectMany(sample => sample).ToArray();
+                    axis.Registers[state] = 2;
+                    return;
+                }
+                Thread.Sleep(Math.Max(1, (int)Get("TriggerOsc_SamplingCoeff")));
+            }
+        }
+
         private static uint? Address(Axis axis, string id)
         {
             return axis.Module.FunctionVariableManager?.GetFunctionVariableById(id)?.Address;
@@ -173,9 +254,9 @@ namespace Garrovel.SimulatedDrive
                 var recording = new Recording
                 {
                     FileIndex = axis.Recordings.Count + 1,
-                    SamplingInterval = SamplingInterval,
-                    SamplingCount = SamplingCount,
-                    Addresses = RecordedAddresses.ToArray(),
+                    SamplingInterval = (int)Register(axis, "BlackBoxAgent_SamplingInterval"),
+                    SamplingCount = (int)Register(axis, "BlackBoxAgent_SamplingCount"),
+                    Addresses = RecordedAddresses(axis),
                 };
                 axis.Recordings.Add(recording);
                 axis.Registers[state] = 1;
@@ -183,6 +264,22 @@ namespace Garrovel.SimulatedDrive
                     axis.Registers[frequency] = 1.0 / Math.Max(1, recording.SamplingInterval);
                 new Thread(() => Record(axis, recording, state)) { IsBackground = true }.Start();
             }
+        }
+
+        private static double Register(Axis axis, string id)
+        {
+            return Address(axis, id) is uint address ? axis.Registers.GetValueOrDefault(address) : 0;
+        }
+
+        /// <summary>
+        /// The registers a recording samples, in this order, once every SamplingInterval ms: those of
+        /// the oscilloscope channels set in BlackBoxAgent_Channel1..16 (0 is no channel).
+        /// </summary>
+        private static uint[] RecordedAddresses(Axis axis)
+        {
+            return Enumerable.Range(1, 16)
+                .Select(i => BootInfoAgent.BootInfoAgentContainer.DeviceInfoAgent?.GetOscChannel(axis.Module.ElectronicTag, (int)Register(axis, "BlackBoxAgent_Channel" + i)))
+                .Where(c => c != null).Select(c => c.Address).ToArray();
         }
 
         private static void Record(Axis axis, Recording recording, uint state)

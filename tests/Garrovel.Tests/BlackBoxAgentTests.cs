@@ -34,9 +34,18 @@ namespace Garrovel.Tests
         public BlackBoxAgentTests()
         {
             ProjectEventAgentContainer.BlackBoxEventAgent.Register(_listener);
-            _project.Drive.RecordedAddresses = new uint[] { 0x100, 0x101 };
-            _project.Drive.SyncWriteVar(_project.Module.Guid, new ParamData { Address = 0x100, Value = 7 });
-            _project.Drive.SyncWriteVar(_project.Module.Guid, new ParamData { Address = 0x101, Value = -3 });
+            // The recorder samples channels 1 and 2 (registers 4096, 4097) 32 times, every 5 ms.
+            SetRecorder("BlackBoxAgent_SamplingInterval", 5);
+            SetRecorder("BlackBoxAgent_SamplingCount", 32);
+            SetRecorder("BlackBoxAgent_Channel1", 1);
+            SetRecorder("BlackBoxAgent_Channel2", 2);
+            _project.Drive.SyncWriteVar(_project.Module.Guid, new ParamData { Address = 4096, Value = 7 });
+            _project.Drive.SyncWriteVar(_project.Module.Guid, new ParamData { Address = 4097, Value = -3 });
+        }
+
+        private void SetRecorder(string id, double value)
+        {
+            Assert.True(_project.Agent.VarManagerAgent.WriteFunctionVar(_project.Module.Guid, id, value, false));
         }
 
         private void Record()
@@ -77,7 +86,7 @@ namespace Garrovel.Tests
         [Fact]
         public void ReadDataOfAnUnfinishedRecordingEndsWithAFailedResult()
         {
-            _project.Drive.SamplingInterval = 200;
+            SetRecorder("BlackBoxAgent_SamplingInterval", 200);
             Assert.True(_project.Agent.BlackBoxAgent.StartData(_project.Module.Guid, 1));
             Assert.True(_project.Agent.BlackBoxAgent.ReadData(_project.Module.Guid, 1));
             Assert.True(_listener.Finished.Wait(10000));

@@ -208,7 +208,7 @@ namespace Garrovel.ParameterList.ViewModels
             var arrayVariables = _sysParameterList.Where(x => !string.IsNullOrEmpty(x.Parameter.ParentParameterId) &&
             x.Parameter.ParentParameterId.Equals(varId));
 
-            if (arrayVariables == null && !arrayVariables.Any())
+            if (arrayVariables == null || !arrayVariables.Any())
             {
                 return null;
             }
@@ -561,8 +561,8 @@ namespace Garrovel.ParameterList.ViewModels
             }
 
             // Names equal to a built-in list entry or to any system group count as duplicates.
-            if (ParameterListEnum.Custom.Equals(groupName) || ParameterListEnum.DifFactory.Equals(groupName) ||
-                ParameterListEnum.Modify.Equals(groupName) || ParameterListEnum.System.Equals(groupName) || _sysVarGroups.Any(s => s.Name.Equals(groupName)))
+            if (ParameterListEnumDescriptionHelper.GetParameterListEnumByDescription(ParameterListEnum.Custom, groupName) || ParameterListEnumDescriptionHelper.GetParameterListEnumByDescription(ParameterListEnum.DifFactory, groupName) ||
+                ParameterListEnumDescriptionHelper.GetParameterListEnumByDescription(ParameterListEnum.Modify, groupName) || ParameterListEnumDescriptionHelper.GetParameterListEnumByDescription(ParameterListEnum.System, groupName) || _sysVarGroups.Any(s => s.Name.Equals(groupName)))
             {
                 return true;
             }
@@ -778,6 +778,7 @@ namespace Garrovel.ParameterList.ViewModels
                     }
                 });
             }
+            SaveCustomParam();
         }
 
         /// <summary>

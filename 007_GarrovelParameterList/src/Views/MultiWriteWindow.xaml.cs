@@ -107,6 +107,7 @@ namespace Garrovel.ParameterList.Views
                         item.SettingValue = value;
                         writeData.Add(new Garrovel.ProjectData.ParamData() { Address = item.Address, Value = value });
                     }
+                    _listView.ParameterListManager.WriteParameter(writeData.ToArray());
                     break;
                 // Cancel and any unknown parameter fall through to Close without changing a
                 // variable.

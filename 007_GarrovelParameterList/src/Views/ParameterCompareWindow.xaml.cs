@@ -19,6 +19,12 @@ namespace Garrovel.ParameterList.Views
         {
             InitializeComponent();
         }
+
+        public ParameterCompareWindow(ParameterCompareWindowViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
+
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
@@ -77,7 +83,7 @@ namespace Garrovel.ParameterList.Views
 
         private void SetCompareValue(string changeType)
         {
-            if (ParameterCompareDataGrid.SelectedItems == null && ParameterCompareDataGrid.SelectedItems.Count <= 0)
+            if (ParameterCompareDataGrid.SelectedItems == null || ParameterCompareDataGrid.SelectedItems.Count <= 0)
             {
                 return;
             }

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using Garrovel.ProjectData;
 using Garrovel.UILibrary;
 using System.Windows.Controls;
 
@@ -19,6 +23,16 @@ namespace Garrovel.ParameterList.Views
             // Runs after the base handler, once the window handle exists and TitleBarPanel is
             // built.
             this.TitleBar = this.TitleBarPanel;
+        }
+
+        /// <summary>
+        /// The parameters chosen in the list.
+        /// </summary>
+        public IList<Variable> ChosenVariables => this.UploadList.SelectedItems.Cast<Variable>().ToList();
+
+        private void OnSure(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
         }
     }
 

@@ -140,7 +140,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                     // IsAutoRead setter.
                     IsAutoRead = p.IsAuto;
                 }, ThreadOption.UIThread, true,
-                f => (f.EventID == 1351 && f.Type == EventType.Request && f.ModuleGuid == ModuleGuid));
+                f => (f.EventID == 1351 && f.Type == EventType.Require && f.ModuleGuid == ModuleGuid));
 
 
 
@@ -167,7 +167,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                     }
                 }
             }
-            , ThreadOption.UIThread, true, p => p.TransferType.Equals(TransferType.StartIO_TriggerOsc));
+            , ThreadOption.UIThread, true, p => p.TransferType.Equals(TransferType.Hardware_Trigger_Stop));
         }
 
         private TriggerInfo GetModuleTriggerInfo(Module module)
@@ -526,7 +526,10 @@ namespace Garrovel.TriggerOsc.ViewModels
 
         public void OnStop(string moduleGuid)
         {
-
+            if (moduleGuid == ModuleGuid)
+            {
+                IsStartUp = false;
+            }
         }
 
         public void OnStateChanged(string moduleGuid, int state, string message)
@@ -650,9 +653,8 @@ namespace Garrovel.TriggerOsc.ViewModels
             {
                 return new UIDelegateCommand<OscChannel>(p =>
                 {
-                    // After a swap the item sits at i+1 and the loop meets it again, so it keeps
-                    // moving down to the end of the list. The check for the last index then ends
-                    // the loop.
+                    // The loop ends after the swap, so the item moves one step down; the last
+                    // item stays where it is.
                     for (int i = 0; i < SelectedOscChannels.Count; i++)
                     {
                         if (SelectedOscChannels[i] == p)
@@ -663,6 +665,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                             }
                             SelectedOscChannels[i] = SelectedOscChannels[i + 1];
                             SelectedOscChannels[i + 1] = p;
+                            return;
                         }
                     }
                 });

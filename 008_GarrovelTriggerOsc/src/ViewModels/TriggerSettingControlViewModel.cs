@@ -71,7 +71,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 Status = p.Message;
             }, Prism.Events.ThreadOption.UIThread, true, (f) =>
             {
-                return (f.EventID == TriggerOscEventId && f.Type == EventType.Info && f.ModuleGuid == ModuleGuid) ? true : false;
+                return (f.EventID == TriggerOscEventId && f.Type == EventType.Notice && f.ModuleGuid == ModuleGuid) ? true : false;
             });
 
             _progressBarEvent.Subscribe(p =>
@@ -79,7 +79,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 ProgressValue = p.Value;
             }, Prism.Events.ThreadOption.UIThread, true, (f) =>
             {
-                return (f.EventID == TriggerOscEventId && f.Type == EventType.Info && f.ModuleGuid == ModuleGuid) ? true : false;
+                return (f.EventID == TriggerOscEventId && f.Type == EventType.Notice && f.ModuleGuid == ModuleGuid) ? true : false;
             });
 
             _triggerParamMessage.Subscribe(p =>
@@ -87,9 +87,9 @@ namespace Garrovel.TriggerOsc.ViewModels
                 IsAutoLoad = p.IsAuto;
             }, Prism.Events.ThreadOption.UIThread, true, (f) =>
             {
-                // Require-type messages carry the auto flag; Info-type messages on the same ID are
-                // handled by the two subscriptions above.
-                return (f.EventID == TriggerOscEventId && f.Type == EventType.Require && f.ModuleGuid == ModuleGuid) ? true : false;
+                // Request-type messages carry the auto flag; Notice-type messages on the same ID
+                // are handled by the two subscriptions above.
+                return (f.EventID == TriggerOscEventId && f.Type == EventType.Request && f.ModuleGuid == ModuleGuid) ? true : false;
             });
 
             _triggerParamMessage.Subscribe(p =>
@@ -104,7 +104,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 // The payload is cast straight to bool; any other Data type for this transfer
                 // throws on the UI thread.
                 IsValidation = (bool)p.Data;
-            }, Prism.Events.ThreadOption.UIThread, true, (p) => p.TransferType.Equals(TransferType.TriggerOsc_Validation_Page));
+            }, Prism.Events.ThreadOption.UIThread, true, (p) => p.TransferType.Equals(TransferType.ValidationTrigger));
         }
         public TriggerSettingControl Control { get; set; }
 
@@ -232,7 +232,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             {
                 return new UIDelegateCommand<object>((p) =>
                 {
-                    // This only requests the change; IsAutoLoad updates when a matching Require
+                    // This only requests the change; IsAutoLoad updates when a matching Request
                     // message comes back through the subscription.
                     _triggerParamMessage.Publish(new TriggerParamMessage()
                     {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Garrovel.FunctionChart.Control.ViewModel;
 
 namespace Garrovel.FunctionChart.Control.View;
 
