@@ -1,7 +1,7 @@
-namespace Garrovel.EthercatCommunicationParam.ViewModels
+namespace Garrovel.UILibrary
 {
     /// <summary>
-    /// One row of the parameter compare: the parameter as each side names it and each side's value.
+    /// One row of a parameter compare: a parameter on the first and the second side, matched by address.
     /// </summary>
     public class ParameterCompareModel
     {
