@@ -19,14 +19,6 @@ namespace MahApps.Metro.Controls
             DependencyProperty.Register(nameof(Content), typeof(object), typeof(DropDownButton),
                 new FrameworkPropertyMetadata(null));
 
-        public static readonly DependencyProperty ContentTemplateProperty =
-            DependencyProperty.Register(nameof(ContentTemplate), typeof(DataTemplate), typeof(DropDownButton),
-                new FrameworkPropertyMetadata(null));
-
-        public static readonly DependencyProperty IsExpandedProperty =
-            DependencyProperty.Register(nameof(IsExpanded), typeof(bool), typeof(DropDownButton),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsExpandedChanged));
-
         private readonly ContextMenu _menu;
         private ButtonBase _button;
 
@@ -40,7 +32,6 @@ namespace MahApps.Metro.Controls
             _menu.SetBinding(ItemsControl.ItemTemplateProperty, new Binding(nameof(ItemTemplate)) { Source = this });
             _menu.SetBinding(ItemsControl.DisplayMemberPathProperty, new Binding(nameof(DisplayMemberPath)) { Source = this });
             _menu.SetBinding(ItemsControl.ItemContainerStyleProperty, new Binding(nameof(ItemContainerStyle)) { Source = this });
-            _menu.Closed += OnMenuClosed;
 
             Template = CreateTemplate();
         }
@@ -52,21 +43,6 @@ namespace MahApps.Metro.Controls
         {
             get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
-        }
-
-        public DataTemplate ContentTemplate
-        {
-            get { return (DataTemplate)GetValue(ContentTemplateProperty); }
-            set { SetValue(ContentTemplateProperty, value); }
-        }
-
-        /// <summary>
-        /// True while the menu is open.
-        /// </summary>
-        public bool IsExpanded
-        {
-            get { return (bool)GetValue(IsExpandedProperty); }
-            set { SetValue(IsExpandedProperty, value); }
         }
 
         public override void OnApplyTemplate()
@@ -87,28 +63,13 @@ namespace MahApps.Metro.Controls
 
         private void OnButtonClick(object sender, RoutedEventArgs e)
         {
-            SetCurrentValue(IsExpandedProperty, true);
-        }
-
-        private void OnMenuClosed(object sender, RoutedEventArgs e)
-        {
-            SetCurrentValue(IsExpandedProperty, false);
-        }
-
-        private static void OnIsExpandedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            DropDownButton button = (DropDownButton)d;
-            button._menu.IsOpen = (bool)e.NewValue;
+            _menu.IsOpen = true;
         }
 
         private static ControlTemplate CreateTemplate()
         {
             FrameworkElementFactory button = new FrameworkElementFactory(typeof(Button), ButtonPartName);
             button.SetValue(ContentControl.ContentProperty, new TemplateBindingExtension(ContentProperty));
-            button.SetValue(ContentControl.ContentTemplateProperty, new TemplateBindingExtension(ContentTemplateProperty));
-            button.SetValue(Control.PaddingProperty, new TemplateBindingExtension(PaddingProperty));
-            button.SetValue(Control.HorizontalContentAlignmentProperty, new TemplateBindingExtension(HorizontalContentAlignmentProperty));
-            button.SetValue(Control.VerticalContentAlignmentProperty, new TemplateBindingExtension(VerticalContentAlignmentProperty));
 
             ControlTemplate template = new ControlTemplate(typeof(DropDownButton));
             template.VisualTree = button;

@@ -17,7 +17,7 @@ namespace MahApps.Metro.Controls
 
         public static readonly DependencyProperty IsOnProperty =
             DependencyProperty.Register(nameof(IsOn), typeof(bool), typeof(ToggleSwitch),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsOnChanged));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public static readonly DependencyProperty CommandProperty =
             DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(ToggleSwitch),
@@ -27,23 +27,11 @@ namespace MahApps.Metro.Controls
             DependencyProperty.Register(nameof(CommandParameter), typeof(object), typeof(ToggleSwitch),
                 new FrameworkPropertyMetadata(null));
 
-        public static readonly RoutedEvent ToggledEvent =
-            EventManager.RegisterRoutedEvent(nameof(Toggled), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ToggleSwitch));
-
         private ToggleButton _switch;
 
         public ToggleSwitch()
         {
             Template = CreateTemplate();
-        }
-
-        /// <summary>
-        /// Raised whenever IsOn changed.
-        /// </summary>
-        public event RoutedEventHandler Toggled
-        {
-            add { AddHandler(ToggledEvent, value); }
-            remove { RemoveHandler(ToggledEvent, value); }
         }
 
         public bool IsOn
@@ -91,19 +79,12 @@ namespace MahApps.Metro.Controls
             }
         }
 
-        private static void OnIsOnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ToggleSwitch toggleSwitch = (ToggleSwitch)d;
-            toggleSwitch.RaiseEvent(new RoutedEventArgs(ToggledEvent, toggleSwitch));
-        }
-
         private static ControlTemplate CreateTemplate()
         {
             FrameworkElementFactory panel = new FrameworkElementFactory(typeof(StackPanel));
 
             FrameworkElementFactory header = new FrameworkElementFactory(typeof(ContentPresenter));
             header.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(HeaderProperty));
-            header.SetValue(ContentPresenter.ContentTemplateProperty, new TemplateBindingExtension(HeaderTemplateProperty));
             panel.AppendChild(header);
 
             FrameworkElementFactory check = new FrameworkElementFactory(typeof(CheckBox), SwitchPartName);
@@ -112,8 +93,6 @@ namespace MahApps.Metro.Controls
                 RelativeSource = RelativeSource.TemplatedParent,
                 Mode = BindingMode.TwoWay
             });
-            check.SetValue(ContentControl.ContentProperty, new TemplateBindingExtension(ContentProperty));
-            check.SetValue(ContentControl.ContentTemplateProperty, new TemplateBindingExtension(ContentTemplateProperty));
             panel.AppendChild(check);
 
             ControlTemplate template = new ControlTemplate(typeof(ToggleSwitch));
