@@ -4,7 +4,6 @@ namespace Garrovel.UILibrary
     {
         Require,
         Request,
-        Info,
         Notice,
         ModuleLoadTrend
     }

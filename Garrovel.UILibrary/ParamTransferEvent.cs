@@ -21,9 +21,7 @@ namespace Garrovel.UILibrary
         DeviceUpload,
         CompareWindow,
         ProgressWindowShow,
-        StartIO_TriggerOsc,
         ValidationTrigger,
-        TriggerOsc_Validation_Page,
         Hardware_Trigger_Stop,
     }
 }

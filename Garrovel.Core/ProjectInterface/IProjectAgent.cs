@@ -9,7 +9,6 @@ namespace Garrovel.ProjectInterface
     {
         Project Project { get; }
         IModuleAgent ModuleAgent { get; }
-        IDriveAgent DriveAgent { get; }
         IBlackBoxAgent BlackBoxAgent { get; }
         IContinuousOscAgent ContinuousOscAgent { get; }
         ITriggerAgent TriggerOscAgent { get; }

@@ -44,7 +44,6 @@ namespace Garrovel.ProjectAgent
             {
                 Project = new Project(projectDir) { Name = projectFile.Name },
                 ModuleAgent = new ModuleAgent(projectFile.Modules),
-                DriveAgent = driveAgent,
                 BlackBoxAgent = BlackBoxAgentFactory.CreateBlackBoxAgent(),
             };
             agent.BlackBoxAgent.Initialize(agent.ModuleAgent, driveAgent);

@@ -7,7 +7,6 @@ namespace Garrovel.ProjectAgent
     {
         public Project Project { get; set; }
         public IModuleAgent ModuleAgent { get; set; }
-        public IDriveAgent DriveAgent { get; set; }
         public IBlackBoxAgent BlackBoxAgent { get; set; }
         public IContinuousOscAgent ContinuousOscAgent { get; set; }
         public ITriggerAgent TriggerOscAgent { get; set; }

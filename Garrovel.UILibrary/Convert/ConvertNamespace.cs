@@ -1,7 +1,7 @@
 namespace Garrovel.UILibrary.Convert
 {
-    // Pages import Garrovel.UILibrary.Convert but use none of its members yet; this only makes
-    // the namespace exist.
+    // Pages import Garrovel.UILibrary.Convert but use none of its members; this only makes the
+    // namespace exist.
     internal static class ConvertNamespace
     {
     }

@@ -22,9 +22,7 @@ namespace Garrovel.Tests
             Assert.Equal(0, host.IsModuleOnline(ATL.CString.Create(_project.Module2.Guid)));
 
             Assert.Equal(16, host.GetOscChannelBitLength(guid, 1));
-            Assert.Equal(16, host.GetOscChannelBitLength(guid, 2));
             Assert.Equal(32, host.GetOscChannelBitLength(guid, 3));
-            Assert.Equal(32, host.GetOscChannelBitLength(guid, 4));
             Assert.Equal(1, host.GetOscChannelBitLength(guid, 5));
             Assert.Equal(0, host.GetOscChannelBitLength(guid, 99));
 

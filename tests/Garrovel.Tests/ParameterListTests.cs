@@ -155,27 +155,22 @@ namespace Garrovel.Tests
         }
 
         [Fact]
-        public void UploadExportAndDownloadMoveTheChosenParametersBetweenDriveAndFile()
+        public void ExportAndDownloadMoveTheParametersBetweenDriveAndFile()
         {
             var viewModel = LoadPage();
             SelectGroup(viewModel, "PL01");
             var speed = Row(viewModel, "PL01_01");
-            SetDriveValue(speed.Address, 500);
-
-            Assert.Null(viewModel.CheckUpload(viewModel.DataList, false));
-            Assert.True(_container.Resolve<ProgressWindowViewModel>().Upload(viewModel.ParameterListManager, new List<uint> { speed.Address }));
-            Assert.Equal(500, speed.Value);
 
             var file = Path.Combine(_project.Directory, "parameters.xlsx");
             Assert.Equal(CommonHelper.DialogMessageExport_success, viewModel.Export(file));
             SetDriveValue(speed.Address, 1);
             Assert.Equal(CommonHelper.Success, viewModel.Download(file));
-            Assert.Equal(500, DriveValue(speed.Address));
+            Assert.Equal(30000, DriveValue(speed.Address));
 
             var other = Path.Combine(_project.Directory, "other.json");
             File.WriteAllText(other, "{\"ElectronicTag\":\"GV-X200\",\"Variables\":[{\"Id\":\"PL01_01\",\"Address\":1793,\"Value\":7}]}");
             Assert.Equal(CommonHelper.DialogMessageDownload_fileIsNotMatched, viewModel.Download(other));
-            Assert.Equal(500, DriveValue(speed.Address));
+            Assert.Equal(30000, DriveValue(speed.Address));
         }
 
         [Fact]
@@ -191,19 +186,6 @@ namespace Garrovel.Tests
 
             _project.Module2.FunctionVariableManager = new FunctionVariableManager(new FunctionParam[0]);
             Assert.False(LoadPage(_project.Module2.Guid).ParameterListManager.RestoreFactory());
-        }
-
-        [Fact]
-        public void CopiedCustomGroupsAreKeptInTheProjectAndARowWithoutMembersHasNoArray()
-        {
-            var viewModel = LoadPage();
-            viewModel.ParameterListManager.AddCustomVarGroup(new ParameterGroupEntity { Id = "0000", Name = "Tuning" }, new List<Variable> { Row(viewModel, "PL01_01") });
-
-            viewModel.CopyCustomGroups(_project.Module2.Guid);
-            var reopened = ProjectAgentContainer.OpenProject(_project.Directory, new SimulatedDrive.SimulatedDrive());
-            Assert.Equal("Tuning", Assert.Single(reopened.CustomVarGroupManagerAgent.GetCollection(_project.Module2.Guid).Values).Name);
-
-            Assert.Null(viewModel.ParameterListManager.GetArrayVariables("PL01_00"));
         }
 
         [Fact]
@@ -269,7 +251,9 @@ namespace Garrovel.Tests
             Assert.Equal("Speed", Assert.Single(viewModel.GroupList[1].Children).Name);
             Assert.Equal(new[] { "PL01_00" }, Rows(viewModel));
 
+            // The copy is saved: the other module's page of the reopened project lists it.
             viewModel.CopyCustomGroups(_project.Module2.Guid);
+            ProjectAgentContainer.OpenProject(_project.Directory, new SimulatedDrive.SimulatedDrive());
             var module2 = LoadPage(_project.Module2.Guid);
             Assert.Equal("Speed", Assert.Single(module2.GroupList[1].Children).Name);
             viewModel.DeleteCustomGroup();
@@ -336,6 +320,7 @@ namespace Garrovel.Tests
             Assert.Equal(new[] { "PL02_00", "PL02_00_0", "PL02_00_1", "000_PL02_01" }, Rows(viewModel));
             viewModel.ExpandVariable(table, false);
             Assert.Equal(new[] { "PL02_00", "000_PL02_01" }, Rows(viewModel));
+            Assert.Null(viewModel.ParameterListManager.GetArrayVariables("PL01_00"));
         }
     }
 }

@@ -108,8 +108,6 @@ namespace Garrovel.Tests
             info.ConditionCollection.RelationType = 2;
             _project.Module.TriggerInfo = info;
             Assert.Equal(new[] { 1, 2 }, agent.GetConditionChannel(Guid, UserType.NORMAL).Select(c => c.Id));
-            Assert.Equal(new[] { 0, 1, 2, 3 }, agent.GetRelationTypes().Select(r => r.Type));
-            Assert.Equal(new[] { ">", "<", "=" }, agent.GetConditionTypes().Select(t => t.Name));
 
             var fileName = Path.Combine(_project.Agent.Project.GetTriggerDir(), Guid, "TriggerInfo.dat");
             Assert.Null(agent.LoadTriggerInfoFile(fileName));

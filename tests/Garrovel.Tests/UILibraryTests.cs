@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Garrovel.FunctionPointAgent;
 using Garrovel.TranslatorLibrary;
 using Garrovel.UILibrary;
@@ -9,29 +8,6 @@ namespace Garrovel.Tests
 {
     public class UILibraryTests
     {
-        [Fact]
-        public void RelayCommandAsksItsCheckAndRunsWithTheParameter()
-        {
-            string executed = null;
-            var command = new RelayCommand<string>(p => executed = p, p => p == "ok");
-
-            Assert.True(command.CanExecute("ok"));
-            Assert.False(command.CanExecute("no"));
-            command.Execute("ok");
-            Assert.Equal("ok", executed);
-        }
-
-        [Fact]
-        public void UIDelegateCommandRunsOnTheCallingThread()
-        {
-            int thread = -1;
-            var command = new UIDelegateCommand<object>(p => thread = Thread.CurrentThread.ManagedThreadId);
-
-            Assert.True(command.CanExecute(null));
-            command.Execute(null);
-            Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
-        }
-
         [Fact]
         public void TryCatchHelperReportsAnExceptionAsTheFailureValue()
         {

@@ -14,12 +14,6 @@ namespace Garrovel.ParameterList.Views
         {
             InitializeComponent();
         }
-
-        public CustomParameterWindow(CustomParameterWindowViewModel viewModel) : this()
-        {
-            DataContext = viewModel;
-        }
-
         private void CustomParameterDataGrid_LoadingRow(object sender, DataGridRowEventArgs e)
         {
             // GetIndex is zero-based, so the first row is headed 1.

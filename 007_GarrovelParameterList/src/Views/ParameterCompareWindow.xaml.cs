@@ -19,12 +19,6 @@ namespace Garrovel.ParameterList.Views
         {
             InitializeComponent();
         }
-
-        public ParameterCompareWindow(ParameterCompareWindowViewModel viewModel) : this()
-        {
-            DataContext = viewModel;
-        }
-
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);

@@ -29,11 +29,6 @@ namespace Garrovel.ParameterList.Views
             InitializeComponent();
         }
 
-        public ParameterListControl(ParameterListControlViewModel viewModel) : this()
-        {
-            DataContext = viewModel;
-        }
-
         // Commit the edit
         // Write the edited setting
         private void CommitAndSave(object sender, RoutedEventArgs e)

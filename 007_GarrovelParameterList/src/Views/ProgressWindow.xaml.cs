@@ -14,12 +14,6 @@ namespace Garrovel.ParameterList.Views
         {
             InitializeComponent();
         }
-
-        public ProgressWindow(ProgressWindowViewModel viewModel) : this()
-        {
-            DataContext = viewModel;
-        }
-
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             // UnRegister runs before the base closing logic, and only when the DataContext is a

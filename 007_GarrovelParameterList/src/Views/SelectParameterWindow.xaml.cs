@@ -17,11 +17,6 @@ namespace Garrovel.ParameterList.Views
             InitializeComponent();
         }
 
-        public SelectParameterWindow(SelectParameterWindowViewModel viewModel) : this()
-        {
-            DataContext = viewModel;
-        }
-
         private void ParameterSelectGrid_LoadingRow(object sender, DataGridRowEventArgs e)
         {
             e.Row.Header = e.Row.GetIndex() + 1;
