@@ -53,8 +53,18 @@ namespace Garrovel.Shell
                     && t.GetCustomAttribute<PagePropertyAttribute>() != null)
                 .ToList();
 
-            var tabs = new TabControl();
-            var window = new Window { Title = projectAgent.Project.Name, Content = tabs, Width = 1200, Height = 800 };
+            // Every page stays in the window (only the chosen one visible), so each is loaded once.
+            var names = new ListBox { Width = 220 };
+            var host = new Grid();
+            var dock = new DockPanel();
+            DockPanel.SetDock(names, Dock.Left);
+            dock.Children.Add(names);
+            dock.Children.Add(host);
+            names.SelectionChanged += (s, args) =>
+            {
+                foreach (UIElement child in host.Children) child.Visibility = child == host.Children[names.SelectedIndex] ? Visibility.Visible : Visibility.Hidden;
+            };
+            var window = new Window { Title = projectAgent.Project.Name, Content = dock, Width = 1200, Height = 800 };
             var pages = new List<(ModulePageView Page, string ModuleGuid)>();
             foreach (var module in projectAgent.ModuleAgent.GetModules())
             {
@@ -62,16 +72,19 @@ namespace Garrovel.Shell
                     module.Guid, t.GetCustomAttribute<PagePropertyAttribute>().PageId)))
                 {
                     var page = (ModulePageView)container.Resolve(pageType);
-                    tabs.Items.Add(new TabItem { Header = module.Name + " - " + pageType.Name, Content = page });
                     pages.Add((page, module.Guid));
+                    names.Items.Add(module.Name + " - " + pageType.Name);
+                    host.Children.Add(page);
                 }
                 // FuncChartPage has no page id: each module shows it with its own CmdSourceViewModel.
                 var chartPage = new ModulePageView { Content = new FunctionChart.View.Pages.FuncChartPage(), DataContext = new FunctionChart.ViewModel.CmdSourceViewModel() };
-                tabs.Items.Add(new TabItem { Header = module.Name + " - FuncChartPage", Content = chartPage });
                 pages.Add((chartPage, module.Guid));
+                names.Items.Add(module.Name + " - FuncChartPage");
+                host.Children.Add(chartPage);
             }
 
             window.Closed += (s, args) => pages.ForEach(p => p.Page.OnClosed());
+            names.SelectedIndex = 0;
             window.Show();
             pages.ForEach(p => p.Page.OnLoadPage(p.ModuleGuid));
         }
