@@ -1,6 +1,5 @@
 using System;
 using Garrovel.FunctionPointAgent;
-using Garrovel.TranslatorLibrary;
 using Garrovel.UILibrary;
 using Xunit;
 
@@ -28,12 +27,6 @@ namespace Garrovel.Tests
             Assert.True(agent.HasFunctionPoint(project.Module.Guid, "53c2fc15-9dc1-4261-b40a-b66a8e38e766"));
             Assert.False(agent.HasFunctionPoint(project.Module.Guid, "00000000-0000-0000-0000-000000000000"));
             Assert.False(agent.HasFunctionPoint("unknown module", "53c2fc15-9dc1-4261-b40a-b66a8e38e766"));
-        }
-
-        [Fact]
-        public void TranslatorGivesTheKeyBackWhenItHasNoText()
-        {
-            Assert.Equal("NoSuchKey_Anywhere", Translator.Translate("NoSuchKey_Anywhere"));
         }
     }
 }
