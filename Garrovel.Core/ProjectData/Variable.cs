@@ -73,10 +73,27 @@ namespace Garrovel.ProjectData
         }
 
         /// <summary>
+        /// Takes the setting from the edited SettingValueText; false when the text is no value of
+        /// the parameter.
+        /// </summary>
+        public bool TakeSettingText()
+        {
+            if (this.IsString)
+            {
+                this.SettingStringValue = this.SettingValueText;
+                return true;
+            }
+            var value = this.ConvertFromShowValue(this.SettingValueText);
+            if (double.IsNaN(value)) return false;
+            this.SettingValue = value;
+            return true;
+        }
+
+        /// <summary>
         /// Turns a shown value back into the raw value; NaN when the text is no value of the
         /// parameter.
         /// </summary>
-        public double ConvertFromShowValue(string text)
+        private double ConvertFromShowValue(string text)
         {
             var parameter = this.Parameter;
             text = text?.Trim() ?? string.Empty;

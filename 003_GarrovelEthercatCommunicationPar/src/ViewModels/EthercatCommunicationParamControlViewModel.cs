@@ -215,18 +215,13 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         private bool WriteSetting(Variable variable)
         {
             var varManagerAgent = ProjectAgentContainer.ProjectAgent.VarManagerAgent;
-            if (variable.IsString)
-            {
-                variable.SettingStringValue = variable.SettingValueText;
-                return varManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingStringValue, true);
-            }
-            var value = variable.ConvertFromShowValue(variable.SettingValueText);
-            if (double.IsNaN(value))
+            if (!variable.TakeSettingText())
             {
                 return false;
             }
-            variable.SettingValue = value;
-            return varManagerAgent.WriteVar(this.ModuleGuid, variable.Address, value, true);
+            return variable.IsString
+                ? varManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingStringValue, true)
+                : varManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingValue, true);
         }
 
         private void DownloadSelected()

@@ -72,16 +72,10 @@ namespace Garrovel.MotorParam.ViewModels
                 variable.SettingValueText = variable.ShowValueConvert(true);
                 return;
             }
-            if (variable.IsString)
-            {
-                variable.SettingStringValue = variable.SettingValueText;
-                _ = projectAgent.VarManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingStringValue, true);
-                return;
-            }
-            var value = variable.ConvertFromShowValue(variable.SettingValueText);
-            if (double.IsNaN(value)) return;
-            variable.SettingValue = value;
-            _ = projectAgent.VarManagerAgent.WriteVar(this.ModuleGuid, variable.Address, value, true);
+            if (!variable.TakeSettingText()) return;
+            _ = variable.IsString
+                ? projectAgent.VarManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingStringValue, true)
+                : projectAgent.VarManagerAgent.WriteVar(this.ModuleGuid, variable.Address, variable.SettingValue, true);
         }
 
         public void SetMotorEncoderStatus(MotorEncoderStatus status)

@@ -190,17 +190,7 @@ namespace Garrovel.ParameterList.ViewModels
                 variable.ShowValue = variable.ShowValueConvert(false);
                 return;
             }
-            if (IsMultiDownload) return;
-            if (variable.IsString)
-            {
-                variable.SettingStringValue = variable.SettingValueText;
-            }
-            else
-            {
-                var value = variable.ConvertFromShowValue(variable.SettingValueText);
-                if (double.IsNaN(value)) return;
-                variable.SettingValue = value;
-            }
+            if (IsMultiDownload || !variable.TakeSettingText()) return;
             ParameterListManager.WriteParameter(variable);
         }
 
