@@ -27,6 +27,7 @@ namespace Garrovel.ProjectData
             this.Parameter = parameter;
             this.Value = double.TryParse(parameter.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : 0;
             if (this.IsString) this.StringValue = parameter.DefaultValue ?? string.Empty;
+            this.ShowValue = this.ShowValueConvert(false);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -79,7 +79,14 @@ namespace Garrovel.SimulatedDrive
             var deviceInfo = BootInfoAgent.BootInfoAgentContainer.DeviceInfoAgent?.GetDeviceInfo(axis.Module.ElectronicTag);
             foreach (var parameter in deviceInfo?.Parameters ?? new List<ConfigData.Parameter>())
             {
-                if (double.TryParse(parameter.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
+                if (new Variable(parameter).IsString)
+                {
+                    var count = CommonLibrary.DataTypeConverter.GetRegisterCount(parameter.DataType);
+                    // Two characters a register, as the variables' agent writes a string.
+                    var text = (parameter.DefaultValue ?? string.Empty).PadRight(count * 2, '\0');
+                    for (var i = 0; i < count; i++) axis.Registers[(uint)(parameter.Address + i)] = text[2 * i] | text[2 * i + 1] << 16;
+                }
+                else if (double.TryParse(parameter.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
                     axis.Registers[parameter.Address] = value;
             }
         }

@@ -64,6 +64,7 @@ namespace Garrovel.Tests
         public void GroupsSearchModifiedAndDifferingSelectTheirRowsWithinTheUsersPrivilege()
         {
             var viewModel = LoadPage();
+            Assert.Equal("Position", Row(viewModel, "PL01_00").ShowValue);
 
             var groups = viewModel.GroupList[0].Children.Select(g => g.Id).ToList();
             Assert.Contains("PL01", groups);
@@ -178,11 +179,15 @@ namespace Garrovel.Tests
         {
             var viewModel = LoadPage();
             var station = Row(viewModel, "PL01_02");
+            var name = Row(viewModel, "PL01_10");
             SetDriveValue(station.Address, 9);
+            Assert.True(_project.Agent.VarManagerAgent.WriteVar(Guid, name.Address, "Axis A", true));
 
             Assert.Equal(CommonHelper.DialogMessageReset_success, viewModel.RestoreFactory());
             Assert.Equal(1, _project.ReadFunctionVariable(_project.Module, "RestoreDefaultValue"));
             Assert.Equal(1, station.Value);
+            Assert.Equal(string.Empty, name.StringValue);
+            Assert.Equal(0, _project.ReadFunctionVariable(_project.Module, "TriggerOsc_State"));
 
             _project.Module2.FunctionVariableManager = new FunctionVariableManager(new FunctionParam[0]);
             Assert.False(LoadPage(_project.Module2.Guid).ParameterListManager.RestoreFactory());

@@ -129,7 +129,9 @@ namespace Garrovel.Tests
         {
             var agent = _project.Agent.TriggerOscAgent;
             var settings = LoadSettings();
+            Assert.True(_project.Agent.VarManagerAgent.WriteVar(Guid, 1793, 12345, false));
             Assert.True(agent.Start(Guid, SpeedAbove100()));
+            Assert.Equal(12345, _project.Drive.SyncReadVar(Guid, new ReadParamData { Address = 1793, Quantity = 2 }).Value);
             Assert.Equal(1, _project.ReadFunctionVariable(_project.Module, "TriggerOsc_State"));
             Assert.Equal(1, _project.ReadFunctionVariable(_project.Module, "TriggerOsc_ConditionAChannel"));
             var ready = Translator.Translate("TriggerOsc_ReadyForData");
