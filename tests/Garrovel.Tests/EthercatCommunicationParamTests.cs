@@ -87,6 +87,13 @@ namespace Garrovel.Tests
 
             Assert.Equal(0, DriveValue(project, 3072));
             Assert.Equal("0x0000", alias.ShowValue);
+
+            // A data type change leaves the setting text of the last edit unwritten.
+            viewModel.EditRow = watchdog;
+            watchdog.SettingValueText = "99";
+            watchdog.Parameter.DataType = DataType.UInt32;
+            viewModel.WriteVarSetting(watchdog.Parameter.ShowType);
+            Assert.Equal(255, DriveValue(project, 3076));
         }
 
         [Fact]
@@ -123,6 +130,13 @@ namespace Garrovel.Tests
             SetDriveValue(project, 3074, 500);
             Assert.True(viewModel.Download(file));
             Assert.Equal(2000, DriveValue(project, 3074));
+
+            var text = Path.Combine(project.Directory, "notes.json");
+            File.WriteAllText(text, "no parameters here");
+            SetDriveValue(project, 3074, 500);
+            Assert.False(viewModel.Download(text));
+            Assert.Equal("下载失败！", viewModel.Message);
+            Assert.Equal(500, DriveValue(project, 3074));
         }
 
         [Fact]

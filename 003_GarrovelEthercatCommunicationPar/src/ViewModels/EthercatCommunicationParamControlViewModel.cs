@@ -26,7 +26,10 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         private readonly IContainerExtension _container;
         private readonly IEventAggregator _ea;
         private readonly ReadParamTask _readParamTask;
+        private readonly TryCatchHelper _tryCatch = new TryCatchHelper();
         private List<Variable> _allParams = new List<Variable>();
+        private Variable _editRow;
+        private DataType _editDataType;
         private ObservableCollection<Variable> _etherCatParams = new ObservableCollection<Variable>();
         private volatile bool _isUpdate;
         private bool _isReading;
@@ -54,7 +57,19 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
             private set { SetProperty(ref _etherCatParams, value); }
         }
 
-        public Variable EditRow { get; set; }
+        /// <summary>
+        /// The row being edited; its data type at the start of the edit tells a data type change,
+        /// which writes nothing, from an edit of the setting.
+        /// </summary>
+        public Variable EditRow
+        {
+            get { return _editRow; }
+            set
+            {
+                _editRow = value;
+                _editDataType = value?.Parameter.DataType ?? default;
+            }
+        }
 
         /// <summary>
         /// Set while the page is shown and no dialog of it is open.
@@ -129,7 +144,8 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
         /// <summary>
         /// A changed display type is kept for the drive model and the row is shown in it; otherwise,
-        /// unless in multi-download mode, the edited setting is written to the drive.
+        /// unless in multi-download mode or the data type was changed, the edited setting is
+        /// written to the drive.
         /// </summary>
         public void WriteVarSetting(ShowType oldShowType)
         {
@@ -142,7 +158,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 variable.SettingValueText = variable.ShowValueConvert(true);
                 return;
             }
-            if (!this.IsMultiDownload)
+            if (!this.IsMultiDownload && variable.Parameter.DataType == _editDataType)
             {
                 _ = WriteSetting(variable);
             }
@@ -159,11 +175,12 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         }
 
         /// <summary>
-        /// Writes the parameter file's values of this page's parameters to the drive.
+        /// Writes the parameter file's values of this page's parameters to the drive; a file that
+        /// is no parameter file is refused.
         /// </summary>
         public bool Download(string fileName)
         {
-            var ok = ProjectAgentContainer.ProjectAgent.VarManagerAgent.Download(fileName, _allParams.Select(v => v.Address).ToArray(), this.ModuleGuid);
+            var ok = _tryCatch.Invoke(() => ProjectAgentContainer.ProjectAgent.VarManagerAgent.Download(fileName, _allParams.Select(v => v.Address).ToArray(), this.ModuleGuid));
             this.Message = ok ? "下载成功！" : "下载失败！";
             return ok;
         }
