@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using Garrovel.FunctionPointAgent;
 using Garrovel.ProjectAgent;
 using Garrovel.UILibrary;
+using Garrovel.WpfDocking.Windows.Docking;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Mvvm;
@@ -39,6 +40,7 @@ namespace Garrovel.Shell
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            Themes.Load("Dark");
             var projectAgent = ProjectAgentContainer.OpenProject(
                 Path.Combine(AppContext.BaseDirectory, "SampleProject"), new SimulatedDrive.SimulatedDrive());
 
@@ -53,16 +55,17 @@ namespace Garrovel.Shell
                     && t.GetCustomAttribute<PagePropertyAttribute>() != null)
                 .ToList();
 
-            // Every page stays in the window (only the chosen one visible), so each is loaded once.
+            // Every page stays in the window (only the chosen one visible), so each is loaded once;
+            // each sits in a DockItem, which a chart's full-screen request floats.
             var names = new ListBox { Width = 220 };
-            var host = new Grid();
+            var host = new DockControl { ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Grid))) };
             var dock = new DockPanel();
             DockPanel.SetDock(names, Dock.Left);
             dock.Children.Add(names);
             dock.Children.Add(host);
             names.SelectionChanged += (s, args) =>
             {
-                foreach (UIElement child in host.Children) child.Visibility = child == host.Children[names.SelectedIndex] ? Visibility.Visible : Visibility.Hidden;
+                foreach (UIElement child in host.Items) child.Visibility = child == host.Items[names.SelectedIndex] ? Visibility.Visible : Visibility.Collapsed;
             };
             var window = new Window { Title = projectAgent.Project.Name, Content = dock, Width = 1200, Height = 800 };
             var pages = new List<(ModulePageView Page, string ModuleGuid)>();
@@ -74,13 +77,13 @@ namespace Garrovel.Shell
                     var page = (ModulePageView)container.Resolve(pageType);
                     pages.Add((page, module.Guid));
                     names.Items.Add(module.Name + " - " + pageType.Name);
-                    host.Children.Add(page);
+                    host.Items.Add(new DockItem { Content = page });
                 }
                 // FuncChartPage has no page id: each module shows it with its own CmdSourceViewModel.
                 var chartPage = new ModulePageView { Content = new FunctionChart.View.Pages.FuncChartPage(), DataContext = new FunctionChart.ViewModel.CmdSourceViewModel() };
                 pages.Add((chartPage, module.Guid));
                 names.Items.Add(module.Name + " - FuncChartPage");
-                host.Children.Add(chartPage);
+                host.Items.Add(new DockItem { Content = chartPage });
             }
 
             window.Closed += (s, args) => pages.ForEach(p => p.Page.OnClosed());
