@@ -1,3 +1,4 @@
+using System.Linq;
 using Garrovel.ConfigData;
 
 namespace Garrovel.CommonLibrary
@@ -23,6 +24,17 @@ namespace Garrovel.CommonLibrary
                 default:
                     return 1;
             }
+        }
+
+        /// <summary>
+        /// A string's registers: two characters a register, the text padded with '\0' to the
+        /// type's register count.
+        /// </summary>
+        public static int[] StringToRegisters(string text, DataType dataType)
+        {
+            var count = GetRegisterCount(dataType);
+            var padded = (text ?? string.Empty).PadRight(count * 2, '\0');
+            return Enumerable.Range(0, count).Select(i => padded[2 * i] | padded[2 * i + 1] << 16).ToArray();
         }
 
         /// <summary>

@@ -84,11 +84,10 @@ namespace Garrovel.ProjectAgent
         {
             var variable = GetVarManager(moduleGuid)?.GetVariableByAddress(address);
             if (variable == null) return false;
-            var count = DataTypeConverter.GetRegisterCount(variable.Parameter.DataType);
-            var text = (value ?? string.Empty).PadRight(count * 2, '\0');
-            for (var i = 0; i < count; i++)
+            var registers = DataTypeConverter.StringToRegisters(value, variable.Parameter.DataType);
+            for (var i = 0; i < registers.Length; i++)
             {
-                if (!Write(moduleGuid, (uint)(address + i), text[2 * i] | text[2 * i + 1] << 16)) return false;
+                if (!Write(moduleGuid, (uint)(address + i), registers[i])) return false;
             }
             variable.IsModified = true;
             return !readBack || ReadVariable(moduleGuid, variable);

@@ -81,10 +81,8 @@ namespace Garrovel.SimulatedDrive
             {
                 if (new Variable(parameter).IsString)
                 {
-                    var count = CommonLibrary.DataTypeConverter.GetRegisterCount(parameter.DataType);
-                    // Two characters a register, as the variables' agent writes a string.
-                    var text = (parameter.DefaultValue ?? string.Empty).PadRight(count * 2, '\0');
-                    for (var i = 0; i < count; i++) axis.Registers[(uint)(parameter.Address + i)] = text[2 * i] | text[2 * i + 1] << 16;
+                    var registers = CommonLibrary.DataTypeConverter.StringToRegisters(parameter.DefaultValue, parameter.DataType);
+                    for (var i = 0; i < registers.Length; i++) axis.Registers[(uint)(parameter.Address + i)] = registers[i];
                 }
                 else if (double.TryParse(parameter.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
                     axis.Registers[parameter.Address] = value;
