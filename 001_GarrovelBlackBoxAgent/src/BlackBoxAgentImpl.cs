@@ -167,11 +167,9 @@ namespace Garrovel.BlackBoxAgent
             this._readDataTask.SetTimeInterval(10);
             this._readDataTask.SetPriority(System.Threading.ThreadPriority.Normal);
             this._cancelReadData = false;
-            this._readDataTask.Start(false);
-
-            // Created after Start, so a frame that arrives before this line is dropped by the
-            // null-conditional Add.
+            // Created before Start, so the first replies find the list.
             this._packetDataCollection = new List<PacketData>();
+            this._readDataTask.Start(false);
         }
 
         private void StopReadDataTask()
@@ -224,9 +222,9 @@ namespace Garrovel.BlackBoxAgent
         private void InitializeReadDataInfo(string moduleGuid, int frameCount)
         {
             //1 进度
-            if (this._readFileIndexProgressInfoCollection.ContainsKey(moduleGuid))
+            if (this._readDataProgressInfoCollection.ContainsKey(moduleGuid))
             {
-                var progressInfo = this._readFileIndexProgressInfoCollection[moduleGuid];
+                var progressInfo = this._readDataProgressInfoCollection[moduleGuid];
                 if (progressInfo != null)
                 {
                     progressInfo.TotalFrameCount = frameCount;
@@ -240,17 +238,17 @@ namespace Garrovel.BlackBoxAgent
                     TotalFrameCount = frameCount,
                     CurrentFrameCount = 0,
                 };
-                this._readFileIndexProgressInfoCollection.Add(moduleGuid, progressInfo);
+                this._readDataProgressInfoCollection.Add(moduleGuid, progressInfo);
             }
 
             //2 结果
-            if (!this._readFileIndexResultCollection.ContainsKey(moduleGuid))
+            if (!this._readDataResultCollection.ContainsKey(moduleGuid))
             {
                 var moduleResult = new ReadDataModuleResult(moduleGuid)
                 {
                     State = true
                 };
-                this._readFileIndexResultCollection.Add(moduleGuid, moduleResult);
+                this._readDataResultCollection.Add(moduleGuid, moduleResult);
             }
         }
 
@@ -280,8 +278,8 @@ namespace Garrovel.BlackBoxAgent
             this._cancelReadData = true;
             this._moduleGuid = string.Empty;
             this._fileIndex = 0;
-            this._readFileIndexProgressInfoCollection.Clear();
-            this._readFileIndexResultCollection.Clear();
+            this._readDataProgressInfoCollection.Clear();
+            this._readDataResultCollection.Clear();
         }
 
         public void OnUpdateReadDataInfo(string moduleGuid, int fileIndex, int frameIndex, byte[] data)
@@ -368,9 +366,9 @@ namespace Garrovel.BlackBoxAgent
             var finished = false;
 
             // Replies for another file index than the current one are not counted.
-            if (this._readFileIndexProgressInfoCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
+            if (this._readDataProgressInfoCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
             {
-                var progressInfo = this._readFileIndexProgressInfoCollection[moduleGuid];
+                var progressInfo = this._readDataProgressInfoCollection[moduleGuid];
                 if (progressInfo != null)
                 {
                     progressInfo.CurrentFrameCount++;
@@ -389,9 +387,9 @@ namespace Garrovel.BlackBoxAgent
 
         private void UpdateReadDataResult(string moduleGuid, int fileIndex, int frameIndex, bool state, string errorMessage)
         {
-            if (this._readFileIndexResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
+            if (this._readDataResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
             {
-                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                var moduleResult = this._readDataResultCollection[moduleGuid];
                 if (moduleResult != null)
                 {
                     moduleResult.AddReadDataFrameResult(frameIndex, state, errorMessage);
@@ -406,9 +404,9 @@ namespace Garrovel.BlackBoxAgent
         /// </summary>
         private void ParseData(string moduleGuid, int fileIndex)
         {
-            if (this._readFileIndexResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
+            if (this._readDataResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
             {
-                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                var moduleResult = this._readDataResultCollection[moduleGuid];
                 if (moduleResult != null && moduleResult.State)
                 {
                     var dataArray = MergePacketData();
@@ -493,12 +491,12 @@ namespace Garrovel.BlackBoxAgent
         /// </summary>
         private void NotifyReadDataFinished(string moduleGuid, int fileIndex)
         {
-            if (this._readFileIndexResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
+            if (this._readDataResultCollection.ContainsKey(moduleGuid) && fileIndex == _fileIndex)
             {
-                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                var moduleResult = this._readDataResultCollection[moduleGuid];
                 ProjectEventAgentContainer.BlackBoxEventAgent.OnReadDataFinished(moduleGuid, _fileIndex, moduleResult);
-                this._readFileIndexProgressInfoCollection.Remove(moduleGuid);
-                this._readFileIndexResultCollection.Remove(moduleGuid);
+                this._readDataProgressInfoCollection.Remove(moduleGuid);
+                this._readDataResultCollection.Remove(moduleGuid);
             }
         }
 
@@ -607,9 +605,8 @@ namespace Garrovel.BlackBoxAgent
             this._readFileIndexTask.SetTimeInterval(10);
             this._readFileIndexTask.SetPriority(System.Threading.ThreadPriority.Normal);
             this._cancelReadFileIndex = false;
-            this._readFileIndexTask.Start(false);
-
             this._packetFileIndexCollection = new List<PacketData>();
+            this._readFileIndexTask.Start(false);
         }
 
         private void StopReadFileIndexTask()
