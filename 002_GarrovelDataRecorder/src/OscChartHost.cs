@@ -61,7 +61,7 @@ namespace Garrovel.DataRecorder
         {
             if (Handle != IntPtr.Zero)
             {
-                StringBuilder strBuild = new StringBuilder();
+                StringBuilder strBuild = new StringBuilder(256);
                 GetWindowText(Handle, strBuild, 255);
                 if (strBuild.Length <= 0)
                 {
@@ -192,7 +192,7 @@ namespace Garrovel.DataRecorder
         }
 
         /// <summary>
-        /// For an unknown channel the outputs fall back to unsigned, 16-bit, 0 to 65536, no
+        /// For an unknown channel the outputs fall back to unsigned, 16-bit, 0 to 65535, no
         /// decimals and no unit. The method then returns false so the caller can tell defaults
         /// apart.
         /// </summary>
@@ -201,7 +201,7 @@ namespace Garrovel.DataRecorder
             var oscChannel = BootInfoAgentContainer.DeviceInfoAgent.GetOscChannel(electronicTag, channelId);
             if (oscChannel == null)
             {
-                maximum = 65536;
+                maximum = 65535;
                 minimum = 0;
                 precision = 0;
                 signed = false;
