@@ -439,11 +439,10 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 };
                 bool? key = openFile.ShowDialog();
 
-                // On cancel the selected value keeps its previous id while the name already shows
-                // the file entry.
+                // The file entry is selected even on cancel, so DoCompare reports the missing file.
+                _firstCompareSelectedValue = id;
                 if (key == true)
                 {
-                    _firstCompareSelectedValue = id;
                     _firstVarManager = _tryCatch.Invoke(ReadParamFromFile, openFile.FileName);
                     if (_firstVarManager != null)
                     {
@@ -503,9 +502,9 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 };
                 bool? key = openFile.ShowDialog();
 
+                _secondCompareSelectedValue = id;
                 if (key == true)
                 {
-                    _secondCompareSelectedValue = id;
                     _secondVarManager = _tryCatch.Invoke(ReadParamFromFile, openFile.FileName);
                     if (_secondVarManager != null)
                     {
@@ -702,9 +701,18 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                         Data = new Tuple<string, ParameterCompareWindowViewModel, string, IList<uint>, WindowBase>("upload", this, _moudleGuid, _compareResult.Select(x => x.Address).ToList(), progress),
                         TransferType = TransferType.ProgressWindowShow
                     });
-                // CompareCompleted is not called on this path here, so the visible list stays
-                // unchanged until something else calls the public CompareCompleted.
+                // The progress window completes the compare once the upload ends; the running
+                // values are then taken again from the refreshed table and the list rebuilt.
                 _ = progress.ShowDialog();
+                foreach (Variable v in _listViewModel.EtherCatParams)
+                {
+                    ParameterCompareModel compare = _compareResult.Find(f => f.Address.Equals(v.Address));
+                    if (compare == null) continue;
+                    v.ShowValue = v.ShowValueConvert(false);
+                    if (IsObject1Checked) compare.CompareValue1 = v.ShowValue;
+                    if (IsObject2Checked) compare.CompareValue2 = v.ShowValue;
+                }
+                _tryCatch.Invoke(CompareCompleted);
             }
             else
             {

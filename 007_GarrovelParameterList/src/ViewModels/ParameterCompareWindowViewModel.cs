@@ -576,9 +576,9 @@ namespace Garrovel.ParameterList.ViewModels
             }
             // When either side reads current values, the displayed values are refreshed from the
             // device first. The upload runs in the modal progress window for exactly the compared
-            // addresses, and ShowDialog blocks until it closes. CompareCompleted is not called on
-            // this path, so whatever handles the DeviceUpload event is expected to call it back
-            // through the passed view model.
+            // addresses, and ShowDialog blocks until it closes. Whatever handles the DeviceUpload
+            // event is expected to call CompareCompleted back through the passed view model; the
+            // running values are then taken again from the refreshed list and the list rebuilt.
             if (IsObject1Checked || IsObject2Checked)
             {
                 bool isOnline = _tryCatch.Invoke(_parameterListManager.IsOnline);
@@ -595,6 +595,15 @@ namespace Garrovel.ParameterList.ViewModels
                     TransferType = TransferType.DeviceUpload
                 });
                 widows.ShowDialog();
+                foreach (var variable in _listViewModel.DataList)
+                {
+                    var compareModel = _compareResult.Find(f => f.Address.Equals(variable.Address));
+                    if (compareModel == null) continue;
+                    variable.ShowValue = variable.ShowValueConvert(false);
+                    if (IsObject1Checked) compareModel.CompareValue1 = variable.ShowValue;
+                    if (IsObject2Checked) compareModel.CompareValue2 = variable.ShowValue;
+                }
+                _tryCatch.Invoke(CompareCompleted);
             }
             else
             {
