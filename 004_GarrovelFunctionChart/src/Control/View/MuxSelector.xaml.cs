@@ -138,8 +138,8 @@ namespace Garrovel.FunctionChart.Control.View
 
         private void UpdateView(int idx, bool animate)
         {
-            // Indexes outside the list are shown as row 0. An empty list still makes the indexer
-            // below throw.
+            // Indexes outside the list are shown as row 0; an empty list has no row to show.
+            if (_channels.Count == 0) return;
             if (idx < 0 || idx >= _channels.Count) idx = 0;
 
             var item = _channels[idx];
