@@ -94,7 +94,14 @@ namespace Garrovel.MotorParam.Views
                 {
                     var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, "MotorEncoderStatus");
                     if (encodeFunc == null)
+                    {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            motorListVM.CloseProgressWin();
+                            motorListVM.ShowMessage("编码器状态异常！");
+                        }, DispatcherPriority.Normal);
                         return;
+                    }
                     // Waits at most 5000 ms in 100 ms steps, which is 50 status polls.
                     int timerCount = _max_timer;
                     double totalProgress = 0d;
@@ -116,8 +123,8 @@ namespace Garrovel.MotorParam.Views
                             MahProgressBar.Value = totalProgress;
                         }, DispatcherPriority.Normal);
                     }
-                    // Reaching zero counts as an encoder failure, so no parameter is read.
-                    if (timerCount <= 0)
+                    // No success within the wait counts as an encoder failure, so no parameter is read.
+                    if (encodeFunc.Value != EncoderRwStatus.Success)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
@@ -198,7 +205,14 @@ namespace Garrovel.MotorParam.Views
                     //下载完成发命令
                     var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, "MotorEncoderStatus");
                     if (encodeFunc == null)
+                    {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            motorListVM.CloseProgressWin();
+                            motorListVM.ShowMessage("编码器状态异常！");
+                        }, DispatcherPriority.Normal);
                         return;
+                    }
                     // Sent only after every value is written, so the encoder stores the complete
                     // set.
                     motorListVM.SetMotorEncoderStatus(MotorEncoderStatus.Write);
@@ -222,7 +236,7 @@ namespace Garrovel.MotorParam.Views
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         motorListVM.CloseProgressWin();
-                        motorListVM.ShowMessage("下载完成！");
+                        motorListVM.ShowMessage(encodeFunc.Value == EncoderRwStatus.Success ? "下载完成！" : "编码器状态异常！");
                     }, DispatcherPriority.Normal);
                 }
                 catch (Exception ex)
