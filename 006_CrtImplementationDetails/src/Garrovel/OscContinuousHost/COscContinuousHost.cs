@@ -280,8 +280,7 @@ namespace Garrovel.OscContinuousHost
         }
 
         /// <summary>
-        /// Int16 maps to VT_UI2 and UInt16 to VT_I2 (likewise the 32-bit pair); callers depend on
-        /// this exact mapping, so check them before changing it.
+        /// Int16 maps to VT_I2 and UInt16 to VT_UI2 (likewise the 32-bit pair).
         /// </summary>
         private VARENUM ConvertToVarType(DataType dataType)
         {
@@ -289,16 +288,16 @@ namespace Garrovel.OscContinuousHost
             switch (dataType)
             {
                 case DataType.Int16:
-                    result = VARENUM.VT_UI2;
-                    break;
-                case DataType.UInt16:
                     result = VARENUM.VT_I2;
                     break;
+                case DataType.UInt16:
+                    result = VARENUM.VT_UI2;
+                    break;
                 case DataType.Int32:
-                    result = VARENUM.VT_UI4;
+                    result = VARENUM.VT_I4;
                     break;
                 case DataType.UInt32:
-                    result = VARENUM.VT_I4;
+                    result = VARENUM.VT_UI4;
                     break;
                 case DataType.Float:
                     result = VARENUM.VT_R4;
