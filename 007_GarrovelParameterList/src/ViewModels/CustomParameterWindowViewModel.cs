@@ -92,6 +92,7 @@ namespace Garrovel.ParameterList.ViewModels
                     DataList.Clear();
                     CustomGroupId = string.Empty;
                     CustomGroupName = string.Empty;
+                    _oldEntity = null;
                     _customWindow = window;
                     _parameterListManager = parameterMgr;
 

@@ -300,9 +300,7 @@ namespace Garrovel.ParameterList.ViewModels
             {
                 _sysVarGroups.ForEach(varGroup =>
                 {
-                    // Matches by substring, not equality, so a groupId of "1" also pulls in groups
-                    // whose ids are "10", "21" and so on.
-                    if(varGroup.Id.Contains(groupId))
+                    if(varGroup.Id.Equals(groupId))
                     {
                         var dataTmp = FindFromSysGroup(varGroup.Id);
                         if(dataTmp != null)
@@ -313,9 +311,7 @@ namespace Garrovel.ParameterList.ViewModels
                 });
                 _customVarGroups.ForEach(customVarGroup =>
                 {
-                    // Same substring match as for system groups, so several custom groups can
-                    // contribute to one result.
-                    if (customVarGroup.Id.Contains(groupId))
+                    if (customVarGroup.Id.Equals(groupId))
                     {
                         var dataTmp = FindFromCustomGroup(customVarGroup.Id);
                         if (dataTmp != null)

@@ -272,8 +272,9 @@ namespace Garrovel.ParameterList.Views
                     // 在無編輯狀態下刷新 DataGrid
                     dataGrid.Items.Refresh();
 
-                    // 執行參數寫入操作
-                    _tryCatch.Invoke(viewModel.WriteVarSetting, originalShowType);
+                    // 執行參數寫入操作; a cancelled row edit writes nothing.
+                    if (e.EditAction == DataGridEditAction.Commit)
+                        _tryCatch.Invoke(viewModel.WriteVarSetting, originalShowType);
                 }
             }
         }
