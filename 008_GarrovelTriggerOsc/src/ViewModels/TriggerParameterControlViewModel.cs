@@ -33,6 +33,8 @@ namespace Garrovel.TriggerOsc.ViewModels
         private readonly MessageEvent _messageEvent;
         private readonly ProgressBarEvent _progressBarEvent;
         private readonly ParamTransferEvent _paramTransferEvent;
+        private readonly SubscriptionToken _triggerParamToken;
+        private readonly SubscriptionToken _paramTransferToken;
         private ITriggerAgent _triggerOscAgent;
 
         private bool _isAutoRead;
@@ -93,6 +95,8 @@ namespace Garrovel.TriggerOsc.ViewModels
         /// <param name="userType"></param>
         public void OnUserTypeChanged(string moduleGuid, UserType userType)
         {
+            // Only this panel's module counts, and only once Initialize has set the agent.
+            if (moduleGuid != ModuleGuid || _triggerOscAgent == null) return;
             OscInfo oscInfo = _triggerOscAgent.GetOscInfo(ModuleGuid);
 
             if (null == oscInfo)
@@ -133,7 +137,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             _progressBarEvent = eventAggregator.GetEvent<ProgressBarEvent>();
 
             // 照应主框架发出的更改自动读取事件
-            _triggerParamMessage.Subscribe(
+            _triggerParamToken = _triggerParamMessage.Subscribe(
                 (p) =>
                 {
                     // Setting IsAutoRead republishes the request and may start capture; see the
@@ -150,7 +154,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             _paramTransferEvent = eventAggregator.GetEvent<ParamTransferEvent>();
             // A true payload requests stop and a false payload requests start. Each call runs only
             // when the current IsStartUp state allows it, so repeated requests are ignored.
-            _paramTransferEvent.Subscribe((p) =>
+            _paramTransferToken = _paramTransferEvent.Subscribe((p) =>
             {
                 if ((bool)p.Data)
                 {
@@ -381,6 +385,10 @@ namespace Garrovel.TriggerOsc.ViewModels
             ProjectEventAgentContainer.ConnectionEventAgent.UnRegister(this);
             ProjectEventAgentContainer.UserTypeEventAgent.UnRegister(this);
             ProjectEventAgentContainer.TriggerDataEventAgent.UnRegister(this);
+            _triggerParamMessage.Unsubscribe(_triggerParamToken);
+            _paramTransferEvent.Unsubscribe(_paramTransferToken);
+            // A closed panel restarts no capture after a finished read.
+            _isAutoRead = false;
 
             // Capture is stopped before saving, so a panel closed mid-capture does not leave the
             // device triggered.
@@ -457,7 +465,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                         {
                             // Adding stops at the channel limit. Channels already moved stay
                             // selected and the rest are not added.
-                            if (SelectedOscChannels.Count == MaxSupportChannelCount)
+                            if (SelectedOscChannels.Count >= MaxSupportChannelCount)
                             {
                                 string tip = Translator.Translate("TriggerOsc_MaximumChannelCount");
                                 string title = Translator.Translate("TriggerOsc_Prompt");
@@ -503,7 +511,7 @@ namespace Garrovel.TriggerOsc.ViewModels
         {
             get
             {
-                if (SelectedOscChannels.Count == MaxSupportChannelCount)
+                if (SelectedOscChannels.Count >= MaxSupportChannelCount)
                 {
                     return false;
                 }
@@ -560,7 +568,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             {
                 return new UIDelegateCommand<OscChannelItem>(p =>
                 {
-                    if (SelectedOscChannels.Count == MaxSupportChannelCount)
+                    if (SelectedOscChannels.Count >= MaxSupportChannelCount)
                     {
                         string tip = Translator.Translate("TriggerOsc_MaximumChannelCount");
                         string title = Translator.Translate("TriggerOsc_Prompt");
@@ -586,7 +594,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             {
                 return new UIDelegateCommand<OscChannel>(p =>
                 {
-                    if (SelectedOscChannels.Count == MaxSupportChannelCount)
+                    if (SelectedOscChannels.Count >= MaxSupportChannelCount)
                     {
                         string tip = Translator.Translate("TriggerOsc_MaximumChannelCount");
                         string title = Translator.Translate("TriggerOsc_Prompt");
@@ -748,7 +756,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                         TargetCursor = Cursors.Arrow;
                         // The cursor is reset before the limit check, so a refused drop still
                         // leaves the arrow cursor.
-                        if (SelectedOscChannels.Count == MaxSupportChannelCount)
+                        if (SelectedOscChannels.Count >= MaxSupportChannelCount)
                         {
                             string tip = Translator.Translate("TriggerOsc_MaximumChannelCount");
                             string title = Translator.Translate("TriggerOsc_Prompt");
@@ -1151,9 +1159,9 @@ namespace Garrovel.TriggerOsc.ViewModels
                 TriggerParamMessage eventArg = new TriggerParamMessage { Type = EventType.Request, EventID = MessageBoxEventID, ModuleGuid = ModuleGuid, IsAuto = value };
                 _triggerParamMessage.Publish(eventArg);
 
-                // Turning auto-read on while no read is in progress starts capture at once.
-                // Turning it off does not stop a running capture.
-                if (!IsReading && _isAutoRead)
+                // Turning auto-read on while no read and no capture is in progress starts capture
+                // at once. Turning it off does not stop a running capture.
+                if (!IsReading && !IsStartUp && _isAutoRead)
                 {
                     StartUpCommand.Execute(null);
                 }
@@ -1453,7 +1461,8 @@ namespace Garrovel.TriggerOsc.ViewModels
             }
 
             // Auto-read restarts capture five seconds after every finished callback, whether the
-            // read succeeded or failed and even if the result was not a ReadDataModuleResult.
+            // read succeeded or failed and even if the result was not a ReadDataModuleResult,
+            // unless auto-read was turned off or the panel closed during the wait.
             if (IsAutoRead)
             {
                 //读取数据完成  此时往自己的线程池里添加一个重新启动的任务
@@ -1462,7 +1471,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                     // The wait runs on a thread-pool thread, and StartUpCommand is executed from
                     // that thread. Start marshals only its state update to the UI dispatcher.
                     System.Threading.Thread.Sleep(5000);
-                    StartUpCommand.Execute(this);
+                    if (IsAutoRead) StartUpCommand.Execute(this);
                 });
             }
         }

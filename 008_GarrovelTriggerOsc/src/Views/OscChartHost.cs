@@ -212,11 +212,11 @@ namespace Garrovel.TriggerOsc.Views
             ref double minimum, ref int precision, ref bool signed, ref int bitLength, ref string unit)
         {
             var channel = BootInfoAgentContainer.DeviceInfoAgent.GetOscChannel(electronicTag, channelId);
-            // An unknown channel gets unsigned 16-bit defaults with range 0 to 65536 and no unit,
+            // An unknown channel gets unsigned 16-bit defaults with range 0 to 65535 and no unit,
             // and false tells the caller they are only defaults.
             if (channel == null)
             {
-                maximum = 65536;
+                maximum = 65535;
                 minimum = 0;
                 precision = 0;
                 signed = false;

@@ -99,11 +99,11 @@ namespace Garrovel.TriggerOsc.Views
 
         /// <summary>
         /// Runs from both the event and the chart's Loaded handler; the flag makes sure the chart
-        /// is built once. The chart control must already be loaded here.
+        /// is built once. Before the chart control is loaded it waits for the Loaded handler.
         /// </summary>
         private void LoadOscChartContainer()
         {
-            if (!_isLoadTriggerOscView)
+            if (!_isLoadTriggerOscView && _triggerOscControl != null)
             {
                 _isLoadTriggerOscView = true;
                 _triggerOscControl.LoadOscChartContainer(ModuleGuid);
