@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using Garrovel.ConfigData;
@@ -26,6 +27,22 @@ namespace Garrovel.UILibrary
         public static T FindAncestor<T>(DependencyObject obj)
         {
             return GetParentObject<T>(obj);
+        }
+
+        /// <summary>
+        /// After an upload, takes each row's shown value again into the compare row of its
+        /// address, on the sides that read the running value.
+        /// </summary>
+        public static void TakeRunningValues(IEnumerable<Variable> rows, List<ParameterCompareModel> compareResult, bool first, bool second)
+        {
+            foreach (Variable v in rows)
+            {
+                ParameterCompareModel compare = compareResult.Find(f => f.Address.Equals(v.Address));
+                if (compare == null) continue;
+                v.ShowValue = v.ShowValueConvert(false);
+                if (first) compare.CompareValue1 = v.ShowValue;
+                if (second) compare.CompareValue2 = v.ShowValue;
+            }
         }
 
         /// <summary>

@@ -204,10 +204,12 @@ namespace Garrovel.Tests
             SetDriveValue(voltage.Address, 2900);
 
             // "Current value" with the device checked: DoCompare's DeviceUpload, answered by the
-            // progress window before CompareCompleted.
+            // progress window; the row built before it takes the uploaded value.
+            var compared = new List<ParameterCompareModel> { new ParameterCompareModel { Address = voltage.Address, CompareValue1 = voltage.ShowValueConvert(false), CompareValue2 = "310.0" } };
             var addresses = viewModel.DataList.Select(v => v.Address).ToList();
             Assert.True(_container.Resolve<ProgressWindowViewModel>().Upload(viewModel.ParameterListManager, addresses));
-            Assert.Equal("290.0", voltage.ShowValueConvert(false));
+            UIUtility.TakeRunningValues(viewModel.DataList, compared, true, false);
+            Assert.Equal(("290.0", "310.0"), (compared[0].CompareValue1, compared[0].CompareValue2));
             Assert.Equal("310.0", voltage.Parameter.ConvertFactoryValue());
 
             var fileSide = viewModel.ParameterListManager.ReadParamFromFile(file);

@@ -704,14 +704,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 // The progress window completes the compare once the upload ends; the running
                 // values are then taken again from the refreshed table and the list rebuilt.
                 _ = progress.ShowDialog();
-                foreach (Variable v in _listViewModel.EtherCatParams)
-                {
-                    ParameterCompareModel compare = _compareResult.Find(f => f.Address.Equals(v.Address));
-                    if (compare == null) continue;
-                    v.ShowValue = v.ShowValueConvert(false);
-                    if (IsObject1Checked) compare.CompareValue1 = v.ShowValue;
-                    if (IsObject2Checked) compare.CompareValue2 = v.ShowValue;
-                }
+                UIUtility.TakeRunningValues(_listViewModel.EtherCatParams, _compareResult, IsObject1Checked, IsObject2Checked);
                 _tryCatch.Invoke(CompareCompleted);
             }
             else

@@ -595,14 +595,7 @@ namespace Garrovel.ParameterList.ViewModels
                     TransferType = TransferType.DeviceUpload
                 });
                 widows.ShowDialog();
-                foreach (var variable in _listViewModel.DataList)
-                {
-                    var compareModel = _compareResult.Find(f => f.Address.Equals(variable.Address));
-                    if (compareModel == null) continue;
-                    variable.ShowValue = variable.ShowValueConvert(false);
-                    if (IsObject1Checked) compareModel.CompareValue1 = variable.ShowValue;
-                    if (IsObject2Checked) compareModel.CompareValue2 = variable.ShowValue;
-                }
+                UIUtility.TakeRunningValues(_listViewModel.DataList, _compareResult, IsObject1Checked, IsObject2Checked);
                 _tryCatch.Invoke(CompareCompleted);
             }
             else
