@@ -701,8 +701,8 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                         Data = new Tuple<string, ParameterCompareWindowViewModel, string, IList<uint>, WindowBase>("upload", this, _moudleGuid, _compareResult.Select(x => x.Address).ToList(), progress),
                         TransferType = TransferType.ProgressWindowShow
                     });
-                // The progress window completes the compare once the upload ends; the running
-                // values are then taken again from the refreshed table and the list rebuilt.
+                // The progress window closes once the upload ends; the running values are then
+                // taken again from the refreshed table and the compare completed.
                 _ = progress.ShowDialog();
                 UIUtility.TakeRunningValues(_listViewModel.EtherCatParams, _compareResult, IsObject1Checked, IsObject2Checked);
                 _tryCatch.Invoke(CompareCompleted);

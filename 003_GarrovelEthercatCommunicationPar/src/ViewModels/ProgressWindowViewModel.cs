@@ -12,7 +12,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 {
     /// <summary>
     /// The progress window of the compare: uploads the parameters the compare asks for, then
-    /// completes the compare and closes the window.
+    /// closes the window, and the compare completes once its dialog returns.
     /// </summary>
     public class ProgressWindowViewModel : BindableBase
     {
@@ -50,8 +50,8 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         }
 
         /// <summary>
-        /// The upload runs on a worker thread; the compare is completed and the window closed on
-        /// the thread that published (the UI thread), once its dialog is shown.
+        /// The upload runs on a worker thread; the window is closed on the thread that published
+        /// (the UI thread), once its dialog is shown.
         /// </summary>
         private void OnProgressWindowShow(ParamTransferEvent msg)
         {
@@ -61,7 +61,6 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
             var context = SynchronizationContext.Current;
             _ = Task.Run(() => Upload(source.Item3, source.Item4)).ContinueWith(t => context.Post(_ =>
             {
-                source.Item2.CompareCompleted();
                 source.Item5.Close();
             }, null));
         }

@@ -576,9 +576,8 @@ namespace Garrovel.ParameterList.ViewModels
             }
             // When either side reads current values, the displayed values are refreshed from the
             // device first. The upload runs in the modal progress window for exactly the compared
-            // addresses, and ShowDialog blocks until it closes. Whatever handles the DeviceUpload
-            // event is expected to call CompareCompleted back through the passed view model; the
-            // running values are then taken again from the refreshed list and the list rebuilt.
+            // addresses, and ShowDialog blocks until it closes; the running values are then taken
+            // again from the refreshed list and the compare completed.
             if (IsObject1Checked || IsObject2Checked)
             {
                 bool isOnline = _tryCatch.Invoke(_parameterListManager.IsOnline);

@@ -8,8 +8,8 @@ using Prism.Mvvm;
 namespace Garrovel.ParameterList.ViewModels
 {
     /// <summary>
-    /// The progress window of an upload: it reads the addresses it is sent from the drive, lets
-    /// the compare that asked for it complete, and closes; closing it early cancels the upload.
+    /// The progress window of an upload: it reads the addresses it is sent from the drive and
+    /// closes, and the compare that asked for it completes; closing it early cancels the upload.
     /// </summary>
     public class ProgressWindowViewModel : BindableBase
     {
@@ -38,7 +38,6 @@ namespace Garrovel.ParameterList.ViewModels
                 Upload(data.Item2, data.Item4);
                 data.Item5.Dispatcher.Invoke(() =>
                 {
-                    _tryCatch.Invoke(() => data.Item3?.CompareCompleted());
                     _tryCatch.Invoke(data.Item5.Close);
                 });
             });
