@@ -464,8 +464,7 @@ namespace Garrovel.BlackBoxAgent
                 var packetData = this._packetDataCollection[i];
                 if (packetData != null)
                 {
-                    var blockCopy = packetData.Data.Length;
-                    System.Buffer.BlockCopy(packetData.Data, 0, dataArray, blockCopyIndex, blockCopy);
+                    System.Buffer.BlockCopy(packetData.Data, 0, dataArray, blockCopyIndex, packetData.Data.Length);
                     blockCopyIndex += packetData.Data.Length;
                 }
             }
@@ -502,8 +501,7 @@ namespace Garrovel.BlackBoxAgent
 
         private int GetDataFrameCount()
         {
-            var count = this._driveAgent.SyncReadBlackBoxDataFrameCount(this._moduleGuid, this._fileIndex);
-            return count;
+            return this._driveAgent.SyncReadBlackBoxDataFrameCount(this._moduleGuid, this._fileIndex);
         }
         #endregion
 
@@ -871,8 +869,7 @@ namespace Garrovel.BlackBoxAgent
                 var packetData = this._packetFileIndexCollection[i];
                 if (packetData != null)
                 {
-                    var blockCopy = packetData.Data.Length;
-                    System.Buffer.BlockCopy(packetData.Data, 0, dataArray, blockCopyIndex, blockCopy);
+                    System.Buffer.BlockCopy(packetData.Data, 0, dataArray, blockCopyIndex, packetData.Data.Length);
                     blockCopyIndex += packetData.Data.Length;
                 }
             }
@@ -906,8 +903,7 @@ namespace Garrovel.BlackBoxAgent
 
         private int GetFileIndexFrameCount()
         {
-            var count = this._driveAgent.SyncReadBlackBoxFileIndexFrameCount(this._moduleGuid);
-            return count;
+            return this._driveAgent.SyncReadBlackBoxFileIndexFrameCount(this._moduleGuid);
         }
         #endregion
         #region 初始化

@@ -11,7 +11,7 @@ namespace Garrovel.BlackBoxAgent
         /// </summary>
         public static ushort MAKEWORD(ushort a, ushort b)
         {
-            return (ushort)((a) | ((b) << 8));
+            return (ushort)(a | (b << 8));
         }
 
         /// <summary>
@@ -34,13 +34,11 @@ namespace Garrovel.BlackBoxAgent
             var variable = module.FunctionVariableManager.GetFunctionVariableById(id);
             if (variable == null) return null;
 
-            var result = new ParamData()
+            return new ParamData()
             {
                 Address = variable.Address,
                 Value = value,
             };
-
-            return result;
         }
 
         public static ReadParamData GetReadParamData(Module module, string id)
@@ -52,13 +50,11 @@ namespace Garrovel.BlackBoxAgent
 
             var dataType = variable.FunctionParam.DataType;
 
-            var result = new ReadParamData()
+            return new ReadParamData()
             {
                 Address = variable.Address,
                 Quantity = Garrovel.CommonLibrary.DataTypeConverter.GetRegisterCount(dataType)
             };
-
-            return result;
         }
     }
 }
