@@ -45,7 +45,7 @@ namespace Garrovel.BlackBoxAgent
                 // clears _isReadingData; read errors are swallowed and polling goes on.
                 this.WaitDataStateChanged();
                 // Frequency variable times 1000, e.g. 0.5 gives 500; NaN gives 0.
-                this._frequency = GetFrequence(this._moduleGuid);
+                this._frequency = GetFrequency(this._moduleGuid);
             }
             return result;
             
@@ -106,7 +106,7 @@ namespace Garrovel.BlackBoxAgent
             return (int)data;
         }
 
-        private int GetFrequence(string moduleGuid)
+        private int GetFrequency(string moduleGuid)
         {
             var data = this.ReadFunctionVariable(moduleGuid, Constant.DataFrequency);
             if (double.IsNaN(data)) return 0;
@@ -803,11 +803,11 @@ namespace Garrovel.BlackBoxAgent
         {
             if (this._readFileIndexResultCollection.ContainsKey(moduleGuid))
             {
-                var readdataModuleResult = this._readFileIndexResultCollection[moduleGuid];
-                if (readdataModuleResult != null)
+                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                if (moduleResult != null)
                 {
-                    readdataModuleResult.AddReadDataFrameResult(frameIndex, state, errorMessage);
-                    if (!state) readdataModuleResult.State = false;
+                    moduleResult.AddReadDataFrameResult(frameIndex, state, errorMessage);
+                    if (!state) moduleResult.State = false;
                 }
             }
         }
@@ -816,12 +816,12 @@ namespace Garrovel.BlackBoxAgent
         {
             if (this._readFileIndexResultCollection.ContainsKey(moduleGuid))
             {
-                var readdataModuleResult = this._readFileIndexResultCollection[moduleGuid];
-                if (readdataModuleResult != null && readdataModuleResult.State)
+                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                if (moduleResult != null && moduleResult.State)
                 {
                     //2 组合数据
                     var dataArray = MergeFileIndexPacketData();
-                    if (dataArray != null) readdataModuleResult.Values = ParseFileIndex(dataArray);
+                    if (dataArray != null) moduleResult.Values = ParseFileIndex(dataArray);
                 }
             }
         }
@@ -894,8 +894,8 @@ namespace Garrovel.BlackBoxAgent
         {
             if (this._readFileIndexResultCollection.ContainsKey(moduleGuid))
             {
-                var readdataModuleResult = this._readFileIndexResultCollection[moduleGuid];
-                ProjectEventAgentContainer.BlackBoxEventAgent.OnReadFileIndexFinished(moduleGuid, readdataModuleResult);
+                var moduleResult = this._readFileIndexResultCollection[moduleGuid];
+                ProjectEventAgentContainer.BlackBoxEventAgent.OnReadFileIndexFinished(moduleGuid, moduleResult);
                 this._readFileIndexProgressInfoCollection.Remove(moduleGuid);
                 this._readFileIndexResultCollection.Remove(moduleGuid);
             }
