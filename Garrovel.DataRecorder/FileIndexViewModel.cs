@@ -48,9 +48,9 @@ namespace Garrovel.DataRecorder
 
         #region Properties
         internal FileIndexControl Control { get; set; }
-        public ICommand Command => _command ?? (_command = new RelayCommand<string>(ExcuteCommand));
+        public ICommand Command => _command ?? (_command = new RelayCommand<string>(ExecuteCommand));
 
-        private void ExcuteCommand(string parameter)
+        private void ExecuteCommand(string parameter)
         {
             if (parameter == "Refresh")
             {

@@ -251,13 +251,13 @@ namespace Garrovel.DataRecorder
         /// </summary>
         public string[] GetOscChannelBitNameCollection(string electronicTag, int slaveId, int type)
         {
-            var oscChannel = ProjectAgentContainer.ProjectAgent.ContinuousOscAgent;
-            if (oscChannel == null)
+            var continuousOscAgent = ProjectAgentContainer.ProjectAgent.ContinuousOscAgent;
+            if (continuousOscAgent == null)
             {
                 return null;
             }
             var moduleGuid = GetModuleGuid(electronicTag, slaveId);
-            return oscChannel.GetOscChannelBitNameCollection(moduleGuid, type);
+            return continuousOscAgent.GetOscChannelBitNameCollection(moduleGuid, type);
         }
 
         private string GetModuleGuid(string electronicTag, int slaveId)
