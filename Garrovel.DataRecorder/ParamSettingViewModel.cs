@@ -411,7 +411,7 @@ namespace Garrovel.DataRecorder
                 if (moduleGroupItem != null)
                 {
                     // With 16 leaves already selected for a module, the 17th is refused.
-                    if (moduleGroupItem.Items.Count >= 16)
+                    if (moduleGroupItem.Items.Count >= Constant.MaxChannelCount)
                     {
                         return false;
                     }
