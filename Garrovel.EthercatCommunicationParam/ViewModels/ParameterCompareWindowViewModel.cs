@@ -30,7 +30,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
         private WindowBase _compareWindow;        
         private IProjectAgent _projectAgent;
-        private string _moudleGuid;//插件的监听唯一标识
+        private string _moduleGuid;//插件的监听唯一标识
         private string _electronicTag;//电子标签
         private string _moduleName;//模块名称
         private ViewVariableManager _firstVarManager;//比较1
@@ -44,8 +44,8 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         /// <summary>
         /// 导入导出过滤器
         /// </summary>
-        private const string _fliter = "Json文件(*.json)|*.json|二进制文件(*.dat)|*.dat|所有文件(*.*)|*.*";
-        private const string _fliterCompare = "参数比较(*.xlsx)|*.xlsx|所有文件(*.*)|*.*";
+        private const string _filter = "Json文件(*.json)|*.json|二进制文件(*.dat)|*.dat|所有文件(*.*)|*.*";
+        private const string _filterCompare = "参数比较(*.xlsx)|*.xlsx|所有文件(*.*)|*.*";
         #endregion
 
         private const string msg_title = "Ehercat通讯参数";
@@ -92,7 +92,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                             {
                                 SaveFileDialog saveFile = new SaveFileDialog
                                 {
-                                    Filter = _fliterCompare
+                                    Filter = _filterCompare
                                 };
                                 bool? key = saveFile.ShowDialog();
                                 if (key != true)
@@ -271,7 +271,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 if (!(msg.Data is Tuple<string, WindowBase, EthercatCommunicationParamControlViewModel> source))
                     return;
 
-                _moudleGuid = source.Item1;
+                _moduleGuid = source.Item1;
                 _compareWindow = source.Item2;
                 _listViewModel = source.Item3;
 
@@ -281,7 +281,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
                 // If the module is not found, the tag and name stay at their earlier values, null
                 // on first use. DoCompare then reports a tag mismatch.
-                Module tempModule = _projectAgent.ModuleAgent.GetModule(_moudleGuid);
+                Module tempModule = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
                 if (tempModule != null)
                 {
                     _electronicTag = tempModule.ElectronicTag;
@@ -401,7 +401,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         /// </summary>
         private bool IsOnline()
         {
-            Module tempModule = _projectAgent.ModuleAgent.GetModule(_moudleGuid);
+            Module tempModule = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
             return tempModule != null && tempModule.IsOnline;
         }
 
@@ -435,7 +435,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
             {
                 OpenFileDialog openFile = new OpenFileDialog
                 {
-                    Filter = _fliter
+                    Filter = _filter
                 };
                 bool? key = openFile.ShowDialog();
 
@@ -498,7 +498,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
             {
                 OpenFileDialog openFile = new OpenFileDialog
                 {
-                    Filter = _fliter
+                    Filter = _filter
                 };
                 bool? key = openFile.ShowDialog();
 
@@ -540,7 +540,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         private void DoCompare()
         {
             _compareResult.Clear();
-            string electrionTag = string.Empty;
+            string electronicTag = string.Empty;
 
             // 当前表格数据
             if (!_firstCompareSelectedValue.Equals(CompareTypeEnum.ParameterFile.ToString()))
@@ -568,7 +568,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                     compare.CompareValue1 = _firstCompareSelectedValue.Equals(CompareTypeEnum.CurrentFactory.ToString()) ? v.Parameter.ConvertFactoryValue() : v.ShowValue;
                     _compareResult.Add(compare);
                 }
-                electrionTag = _electronicTag;
+                electronicTag = _electronicTag;
             }
             else
             {
@@ -606,7 +606,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                         _compareResult.Add(compare);
                     }
                 }
-                electrionTag = _firstVarManager.ElectronicTag;
+                electronicTag = _firstVarManager.ElectronicTag;
             }
 
 
@@ -617,9 +617,9 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 // always the module's own tag. The first side's tag is empty only when the module
                 // lookup in the subscription found nothing, or the loaded file carries no tag;
                 // either case is reported as a mismatch.
-                if (string.IsNullOrEmpty(electrionTag) || !UtilHelper.IsMatchedDevice(electrionTag, _electronicTag))
+                if (string.IsNullOrEmpty(electronicTag) || !UtilHelper.IsMatchedDevice(electronicTag, _electronicTag))
                 {
-                    MessageBox.Show($"电子标签类型不匹配{Environment.NewLine}比较对象1:电子标签[{electrionTag}]{Environment.NewLine}比较对象2:电子标签[{_electronicTag}]", msg_title);
+                    MessageBox.Show($"电子标签类型不匹配{Environment.NewLine}比较对象1:电子标签[{electronicTag}]{Environment.NewLine}比较对象2:电子标签[{_electronicTag}]", msg_title);
                     return;
                 }
 
@@ -651,9 +651,9 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                     return;
                 // A file on the second side must match the tag of the first side, whether that tag
                 // came from the module or from the first file.
-                if (string.IsNullOrEmpty(electrionTag) || !UtilHelper.IsMatchedDevice(electrionTag, _secondVarManager.ElectronicTag))
+                if (string.IsNullOrEmpty(electronicTag) || !UtilHelper.IsMatchedDevice(electronicTag, _secondVarManager.ElectronicTag))
                 {
-                    MessageBox.Show($"电子标签类型不匹配{Environment.NewLine}比较对象1:电子标签[{electrionTag}]{Environment.NewLine}比较对象2:电子标签[{_secondVarManager.ElectronicTag}]", msg_title);
+                    MessageBox.Show($"电子标签类型不匹配{Environment.NewLine}比较对象1:电子标签[{electronicTag}]{Environment.NewLine}比较对象2:电子标签[{_secondVarManager.ElectronicTag}]", msg_title);
                     return;
                 }
 
@@ -698,7 +698,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 _ea.GetEvent<ParamTransferEvent>().Publish(
                     new ParamTransferEvent
                     {
-                        Data = new Tuple<string, ParameterCompareWindowViewModel, string, IList<uint>, WindowBase>("upload", this, _moudleGuid, _compareResult.Select(x => x.Address).ToList(), progress),
+                        Data = new Tuple<string, ParameterCompareWindowViewModel, string, IList<uint>, WindowBase>("upload", this, _moduleGuid, _compareResult.Select(x => x.Address).ToList(), progress),
                         TransferType = TransferType.ProgressWindowShow
                     });
                 // The progress window closes once the upload ends; the running values are then
