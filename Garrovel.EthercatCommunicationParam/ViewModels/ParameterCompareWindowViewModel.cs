@@ -94,11 +94,11 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                                 {
                                     Filter = _filterCompare
                                 };
-                                bool? key = saveFile.ShowDialog();
-                                if (key != true)
+                                bool? result = saveFile.ShowDialog();
+                                if (result != true)
                                     break;
 
-                                List<ParameterCompareModel> temp = new List<ParameterCompareModel>();
+                                List<ParameterCompareModel> exportModels = new List<ParameterCompareModel>();
                                 foreach (ParameterCompareModel model in ParameterCompareModels)
                                 {
                                     // Clones the row so the exported precision formatting does not
@@ -106,21 +106,21 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                                     ParameterCompareModel m = model.Clone();
                                     // A failed parse leaves 0, so a non-numeric default, minimum
                                     // or maximum is exported as 0 at the row's precision.
-                                    double.TryParse(m.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double t1);
-                                    m.DefaultValue = UtilHelper.ConvertMinMaxToDecimal(m.Precision, t1);
+                                    double.TryParse(m.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double defaultValue);
+                                    m.DefaultValue = UtilHelper.ConvertMinMaxToDecimal(m.Precision, defaultValue);
 
-                                    double.TryParse(m.Minimum, NumberStyles.Any, CultureInfo.InvariantCulture, out double t2);
-                                    m.Minimum = UtilHelper.ConvertMinMaxToDecimal(m.Precision, t2);
+                                    double.TryParse(m.Minimum, NumberStyles.Any, CultureInfo.InvariantCulture, out double min);
+                                    m.Minimum = UtilHelper.ConvertMinMaxToDecimal(m.Precision, min);
 
-                                    double.TryParse(m.Maximum, NumberStyles.Any, CultureInfo.InvariantCulture, out double t3);
-                                    m.Maximum = UtilHelper.ConvertMinMaxToDecimal(m.Precision, t3);
+                                    double.TryParse(m.Maximum, NumberStyles.Any, CultureInfo.InvariantCulture, out double max);
+                                    m.Maximum = UtilHelper.ConvertMinMaxToDecimal(m.Precision, max);
 
-                                    temp.Add(m);
+                                    exportModels.Add(m);
                                 }
 
                                 // Exceptions are caught by the helper, so a locked or invalid
                                 // target file does not close the dialog.
-                                _tryCatch.Invoke(ExcelHelper.ExportToCSV, saveFile.FileName, temp);
+                                _tryCatch.Invoke(ExcelHelper.ExportToCSV, saveFile.FileName, exportModels);
                             }
                             break;
                         case "cancel":
@@ -281,11 +281,11 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
                 // If the module is not found, the tag and name stay at their earlier values, null
                 // on first use. DoCompare then reports a tag mismatch.
-                Module tempModule = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
-                if (tempModule != null)
+                Module module = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
+                if (module != null)
                 {
-                    _electronicTag = tempModule.ElectronicTag;
-                    _moduleName = tempModule.Name;
+                    _electronicTag = module.ElectronicTag;
+                    _moduleName = module.Name;
                 }
 
                 //比较1默认当前运行值
@@ -363,7 +363,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 Id = CompareTypeEnum.CurrentFactory.ToString(),
                 Name = CompareTypeEnum.CurrentFactory.GetDescription(EthercatCommunicationParamEnumDescriprionHelper.GetCompareTypeEnumDescription)
             };
-            DictionaryEntity curveParam = new DictionaryEntity
+            DictionaryEntity currentParam = new DictionaryEntity
             {
                 Id = CompareTypeEnum.CurrentVaule.ToString(),
                 Name = CompareTypeEnum.CurrentVaule.GetDescription(EthercatCommunicationParamEnumDescriprionHelper.GetCompareTypeEnumDescription)
@@ -375,11 +375,11 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
             };
             // Both menus share the same three entity instances, in this order.
             FirstCompareSource.Add(factoryParam);
-            FirstCompareSource.Add(curveParam);
+            FirstCompareSource.Add(currentParam);
             FirstCompareSource.Add(file);
 
             SecondCompareSource.Add(factoryParam);
-            SecondCompareSource.Add(curveParam);
+            SecondCompareSource.Add(currentParam);
             SecondCompareSource.Add(file);
         }
 
@@ -401,8 +401,8 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
         /// </summary>
         private bool IsOnline()
         {
-            Module tempModule = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
-            return tempModule != null && tempModule.IsOnline;
+            Module module = _projectAgent.ModuleAgent.GetModule(_moduleGuid);
+            return module != null && module.IsOnline;
         }
 
         #endregion
@@ -437,11 +437,11 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 {
                     Filter = _filter
                 };
-                bool? key = openFile.ShowDialog();
+                bool? result = openFile.ShowDialog();
 
                 // The file entry is selected even on cancel, so DoCompare reports the missing file.
                 _firstCompareSelectedValue = id;
-                if (key == true)
+                if (result == true)
                 {
                     _firstVarManager = _tryCatch.Invoke(ReadParamFromFile, openFile.FileName);
                     if (_firstVarManager != null)
@@ -500,10 +500,10 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 {
                     Filter = _filter
                 };
-                bool? key = openFile.ShowDialog();
+                bool? result = openFile.ShowDialog();
 
                 _secondCompareSelectedValue = id;
-                if (key == true)
+                if (result == true)
                 {
                     _secondVarManager = _tryCatch.Invoke(ReadParamFromFile, openFile.FileName);
                     if (_secondVarManager != null)
@@ -584,25 +584,25 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
                 foreach (KeyValuePair<string, ViewVariableGroup> group in _firstVarManager.Collection)
                 {
-                    foreach (KeyValuePair<string, ViewVariable> collection in group.Value.CollectionById)
+                    foreach (KeyValuePair<string, ViewVariable> entry in group.Value.CollectionById)
                     {
                         ParameterCompareModel compare = new ParameterCompareModel
                         {
-                            Address = collection.Value.Address,
-                            ParameterCode1 = collection.Value.Parameter.GroupOrderNum,
-                            ParameterName1 = collection.Value.Parameter.Name,
-                            Unit = collection.Value.Parameter.Unit,
-                            Minimum = collection.Value.Parameter.Minimum,
-                            Maximum = collection.Value.Parameter.Maximum,
-                            DefaultValue = collection.Value.Parameter.DefaultValue,
-                            EditType = collection.Value.Parameter.EditType,
-                            Precision = collection.Value.Parameter.Precision,
-                            Option = collection.Value.Parameter.Option,
-                            EditOption = collection.Value.Parameter.EditOption
+                            Address = entry.Value.Address,
+                            ParameterCode1 = entry.Value.Parameter.GroupOrderNum,
+                            ParameterName1 = entry.Value.Parameter.Name,
+                            Unit = entry.Value.Parameter.Unit,
+                            Minimum = entry.Value.Parameter.Minimum,
+                            Maximum = entry.Value.Parameter.Maximum,
+                            DefaultValue = entry.Value.Parameter.DefaultValue,
+                            EditType = entry.Value.Parameter.EditType,
+                            Precision = entry.Value.Parameter.Precision,
+                            Option = entry.Value.Parameter.Option,
+                            EditOption = entry.Value.Parameter.EditOption
                         };
                         // File values use the default conversion overload, unlike the table rows,
                         // which pass false.
-                        compare.CompareValue1 = collection.Value.ShowValueConvert();
+                        compare.CompareValue1 = entry.Value.ShowValueConvert();
                         _compareResult.Add(compare);
                     }
                 }
@@ -659,14 +659,14 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
 
                 foreach (KeyValuePair<string, ViewVariableGroup> group in _secondVarManager.Collection)
                 {
-                    foreach (KeyValuePair<string, ViewVariable> collection in group.Value.CollectionById)
+                    foreach (KeyValuePair<string, ViewVariable> entry in group.Value.CollectionById)
                     {
-                        ParameterCompareModel compare = _compareResult.Find(f => f.Address.Equals(collection.Value.Address));
+                        ParameterCompareModel compare = _compareResult.Find(f => f.Address.Equals(entry.Value.Address));
                         if (compare != null)
                         {
-                            compare.ParameterCode2 = collection.Value.Parameter.GroupOrderNum;
-                            compare.ParameterName2 = collection.Value.Parameter.Name;
-                            compare.CompareValue2 = collection.Value.ShowValueConvert();
+                            compare.ParameterCode2 = entry.Value.Parameter.GroupOrderNum;
+                            compare.ParameterName2 = entry.Value.Parameter.Name;
+                            compare.CompareValue2 = entry.Value.ShowValueConvert();
                         }
                     }
                 }
