@@ -48,8 +48,7 @@ namespace Garrovel.EthercatCommunicationParam.Views
         /// <param name="moduleGuid"></param>
         public override void OnLoadPage(string moduleGuid)
         {
-            var dataContext = this.DataContext;            
-            var viewModel = dataContext as EthercatCommunicationParamControlViewModel;
+            var viewModel = this.DataContext as EthercatCommunicationParamControlViewModel;
             if (viewModel != null)
             { 
                 viewModel.ModuleGuid = moduleGuid;
@@ -106,12 +105,12 @@ namespace Garrovel.EthercatCommunicationParam.Views
             var viewModel = this.DataContext as EthercatCommunicationParamControlViewModel;
             if (viewModel != null)
             {
-                var removeRow = e.Row.Item as Variable;
+                var editRow = e.Row.Item as Variable;
                 // Only NotLink blocks editing of value cells. The other states are listed only to
                 // make that clear.
-                Boolean iscanedit = true;
+                Boolean canEdit = true;
                 // RowEditEnding reads EditRow later, so it has to be set before any early return.
-                viewModel.EditRow = removeRow;
+                viewModel.EditRow = editRow;
 
                 // Column headers are compared as literal Chinese text. Renaming a header in the
                 // XAML quietly changes which rules apply. The display-type column is never
@@ -122,11 +121,11 @@ namespace Garrovel.EthercatCommunicationParam.Views
                     {
                         // Cancel is set here but the method carries on, so the HOST_STRING check
                         // below still runs. Either condition alone blocks the edit.
-                        if (!removeRow.Parameter.StoreType.Equals(StoreType.Flash))//非flash变量不可修改
+                        if (!editRow.Parameter.StoreType.Equals(StoreType.Flash))//非flash变量不可修改
                         { 
                             e.Cancel = true; 
                         }
-                        if (removeRow.Parameter.DataType.Equals(DataType.HOST_STRING))//host类型数据不能修改
+                        if (editRow.Parameter.DataType.Equals(DataType.HOST_STRING))//host类型数据不能修改
                         {
                             e.Cancel = true;
                             return;
@@ -134,10 +133,10 @@ namespace Garrovel.EthercatCommunicationParam.Views
                     }
                     else
                     {
-                        switch (removeRow.Parameter.ModifiedType)
+                        switch (editRow.Parameter.ModifiedType)
                         {
                             case ModifiedType.NotLink:
-                                iscanedit = false;
+                                canEdit = false;
                                 break;
                             case ModifiedType.Normal://正常变量状态
                                 break;
@@ -150,21 +149,21 @@ namespace Garrovel.EthercatCommunicationParam.Views
                             default:
                                 break;
                         }
-                        if (iscanedit)
+                        if (canEdit)
                         {
                             // In single-download mode the Setting fields start from the current
                             // value, so the editor opens showing the live value.
                             if (!viewModel.IsMultiDownload)
                             {
-                                removeRow.SettingStringValue = removeRow.StringValue;
-                                removeRow.SettingValue = removeRow.Value;
-                                removeRow.SettingValueText = removeRow.ShowValue;
+                                editRow.SettingStringValue = editRow.StringValue;
+                                editRow.SettingValue = editRow.Value;
+                                editRow.SettingValueText = editRow.ShowValue;
                             }
                             else
                             {
-                                if (!removeRow.IsChecked)
+                                if (!editRow.IsChecked)
                                 {
-                                    removeRow.IsChecked = true;
+                                    editRow.IsChecked = true;
                                 }//批量下载模式下，编辑状态会被置为勾选
                             }
                         }
@@ -228,13 +227,12 @@ namespace Garrovel.EthercatCommunicationParam.Views
         /// <param name="e"></param>
         private void DataGridScrollAction(object sender, ScrollChangedEventArgs e)
         {
-            double verticalOffset = e.VerticalOffset;
             var viewModel = this.DataContext as EthercatCommunicationParamControlViewModel;
             if (viewModel != null)
             {
                 // The offsets are used as row indices, which holds only while the grid scrolls by
                 // item. With an offset of 12.7 and a viewport of 20.4, rows 12 to 32 are recorded.
-                int startIndex = (int)verticalOffset;
+                int startIndex = (int)e.VerticalOffset;
                 int endIndex = startIndex + (int)e.ViewportHeight;
                 viewModel.StartIndex = startIndex;
                 viewModel.EndIndex = endIndex;
@@ -251,14 +249,14 @@ namespace Garrovel.EthercatCommunicationParam.Views
         {
             if (this.DataContext is EthercatCommunicationParamControlViewModel)
             {
-                DataGrid editData = sender as DataGrid;
+                DataGrid dataGrid = sender as DataGrid;
                 // Removing the handler before adding it again keeps at most one RowEditEnding
                 // subscription. A cancelled cell edit leaves none, so the row-level write never
                 // runs.
-                editData.RowEditEnding -= EtherCatParamDataGrid_RowEditEnding;
+                dataGrid.RowEditEnding -= EtherCatParamDataGrid_RowEditEnding;
                 if (e.EditAction.Equals(DataGridEditAction.Commit))
                 {
-                    editData.RowEditEnding += EtherCatParamDataGrid_RowEditEnding; 
+                    dataGrid.RowEditEnding += EtherCatParamDataGrid_RowEditEnding; 
                 }
             }
         }
@@ -276,14 +274,14 @@ namespace Garrovel.EthercatCommunicationParam.Views
             {
                 // The old ShowType is read before CommitEdit pushes the new value. WriteVarSetting
                 // needs it to tell a display-type change apart from a data change.
-                ShowType removeRow_OldShowType = viewModel.EditRow.Parameter.ShowType;
+                ShowType oldShowType = viewModel.EditRow.Parameter.ShowType;
                (sender as DataGrid).RowEditEnding -= EtherCatParamDataGrid_RowEditEnding;
-                DataGrid editdata = sender as DataGrid;
-                editdata.CommitEdit();
+                DataGrid dataGrid = sender as DataGrid;
+                dataGrid.CommitEdit();
                 // Refresh redraws every row, including the colours set in LoadingRow, once the
                 // committed values are in place.
-                editdata.Items.Refresh();
-                _tryCatch.Invoke(viewModel.WriteVarSetting, removeRow_OldShowType);
+                dataGrid.Items.Refresh();
+                _tryCatch.Invoke(viewModel.WriteVarSetting, oldShowType);
             }
         }
         #endregion
