@@ -21,11 +21,11 @@ namespace Garrovel.EthercatCommunicationParam
             if (!(e is CompareTypeEnum))
             { return string.Empty; }
 
-            CompareTypeEnum result = (CompareTypeEnum)e;
+            CompareTypeEnum compareType = (CompareTypeEnum)e;
             string description = string.Empty;
                 // An enum value not listed here also gives an empty string, so a new
                 // CompareTypeEnum member needs its own case and translation key.
-                switch (result)
+                switch (compareType)
                 {
                 case CompareTypeEnum.CurrentFactory:
                     description = Translator.Translate("CompareTypeEnum_CurrentFactory");

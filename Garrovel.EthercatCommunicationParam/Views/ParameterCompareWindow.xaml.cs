@@ -46,33 +46,33 @@ namespace Garrovel.EthercatCommunicationParam.Views
             {
                 // A new menu is built every time a row loads, because virtualised rows are reused
                 // and must reflect the current comparison sources.
-                MenuItem _item = new MenuItem() { Header = "比较值1-->比较值2", Opacity = 0.9 };
-                _item.Click += Item1_Click;
+                MenuItem item1 = new MenuItem() { Header = "比较值1-->比较值2", Opacity = 0.9 };
+                item1.Click += Item1_Click;
 
-                MenuItem _item2 = new MenuItem() { Header = "比较值1<--比较值2", Opacity = 0.9 };
-                _item2.Click += Item2_Click;
+                MenuItem item2 = new MenuItem() { Header = "比较值1<--比较值2", Opacity = 0.9 };
+                item2.Click += Item2_Click;
                 // The factory-default side is never written to. When it is source 1, only copying
                 // 1 to 2 is enabled. When it is source 2, only copying 2 to 1 is enabled.
                 if (viewModel._firstCompareSelectedValue.Equals(CompareTypeEnum.CurrentFactory.ToString()))
                 {
-                    _item.IsEnabled = true;
-                    _item2.IsEnabled = false;
+                    item1.IsEnabled = true;
+                    item2.IsEnabled = false;
                 }
                 else if (viewModel._secondCompareSelectedValue.Equals(CompareTypeEnum.CurrentFactory.ToString()))
                 {
-                    _item.IsEnabled = false;
-                    _item2.IsEnabled = true;
+                    item1.IsEnabled = false;
+                    item2.IsEnabled = true;
                 }
                 else 
                 {
-                    _item.IsEnabled = true;
-                    _item2.IsEnabled = true;
+                    item1.IsEnabled = true;
+                    item2.IsEnabled = true;
                 }
-                ContextMenu _contextMenu = new ContextMenu();
-                _contextMenu.Items.Add(_item);
-                _contextMenu.Items.Add(_item2);
+                ContextMenu contextMenu = new ContextMenu();
+                contextMenu.Items.Add(item1);
+                contextMenu.Items.Add(item2);
                
-                ContextMenuService.SetContextMenu(dataGridRow, _contextMenu);
+                ContextMenuService.SetContextMenu(dataGridRow, contextMenu);
             }
         }
         /// <summary>
