@@ -195,8 +195,7 @@ namespace Garrovel.FunctionChart.Control.View
             // throws on the indexer below.
             if (idx < 0 || idx >= _channels.Count) idx = 0;
 
-            var item = _channels[idx];
-            SelectedText = item.DisplayText;
+            SelectedText = _channels[idx].DisplayText;
 
             // Row top in the mux grid, e.g. index 2 gives 2 * 40 = 80.
             double blockY = idx * CellHeight;

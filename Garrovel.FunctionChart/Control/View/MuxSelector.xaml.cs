@@ -142,8 +142,7 @@ namespace Garrovel.FunctionChart.Control.View
             if (_channels.Count == 0) return;
             if (idx < 0 || idx >= _channels.Count) idx = 0;
 
-            var item = _channels[idx];
-            SelectedText = item.DisplayText;
+            SelectedText = _channels[idx].DisplayText;
 
             // With two 40-high rows, the highlight moves to 0 or 40.
             double blockY = idx * CellHeight;

@@ -165,8 +165,7 @@ namespace Garrovel.FunctionChart.Control.View
             // list still throws below.
             if (idx < 0 || idx >= _channels.Count) idx = 0;
 
-            var item = _channels[idx];
-            SelectedText = item.DisplayText;
+            SelectedText = _channels[idx].DisplayText;
 
             double blockY = idx * CellHeight;
 
