@@ -27,11 +27,11 @@ namespace Garrovel.FunctionChart.View.Pages
                 NavigateToSubPage(border.Name);
             }
         }
-          /// <summary>
-          /// Highlights the entry first, then swaps content. A name that matches no case turns
-          /// every entry off and leaves the current page showing.
-          /// </summary>
-          internal void NavigateToSubPage(string navName)
+        /// <summary>
+        /// Highlights the entry first, then swaps content. A name that matches no case turns
+        /// every entry off and leaves the current page showing.
+        /// </summary>
+        internal void NavigateToSubPage(string navName)
         {
             // Named elements stay null until InitializeComponent has run.
             if (ContentContainer == null) return;
