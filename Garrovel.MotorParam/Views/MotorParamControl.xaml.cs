@@ -62,21 +62,21 @@ namespace Garrovel.MotorParam.Views
 
             if (DataContext is MotorParamControlViewModel viewModel)
             {
-                var newV = e.Row.Item as Variable;
-                viewModel.EditRow = newV;
+                var variable = e.Row.Item as Variable;
+                viewModel.EditRow = variable;
                 // Rows already flagged as modified skip the check entirely and are neither
                 // cancelled nor marked checked.
-                if (!newV.IsModified)
+                if (!variable.IsModified)
                 {
-                    var isFlag = true;
+                    var isEditable = true;
                     // This column is exempt from the read-only check, so returning here lets even
                     // RO rows change it without marking them checked.
                     if (e.Column.Header.Equals("显示类型"))
                         return;
-                    switch (newV.Parameter.ModifiedType)
+                    switch (variable.Parameter.ModifiedType)
                     {
                         case ModifiedType.RO:
-                            isFlag = false;
+                            isEditable = false;
                             break;
                         case ModifiedType.PositionRW:
                             break;
@@ -88,11 +88,11 @@ namespace Garrovel.MotorParam.Views
                             break;
                     }
 
-                    if (isFlag)
+                    if (isEditable)
                     {
                         // Starting an edit on a writable row marks it as selected.
-                        if (newV.IsChecked != true)
-                            newV.IsChecked = true;
+                        if (variable.IsChecked != true)
+                            variable.IsChecked = true;
                     }
                     else
                     {
@@ -128,12 +128,12 @@ namespace Garrovel.MotorParam.Views
             {
                 // Captured before CommitEdit pushes the edited value into the row, so
                 // WriteVarSetting receives the setting as it was before the edit.
-                var oldValue = viewModel.EditRow.Parameter.ShowType;
+                var oldShowType = viewModel.EditRow.Parameter.ShowType;
                 (sender as DataGrid).RowEditEnding -= MotorParamDataGrid_RowEditEnding;
                 var dataGrid = sender as DataGrid;
                 dataGrid.CommitEdit();
                 dataGrid.Items.Refresh();
-                _tryCatch.Invoke<ShowType>(viewModel.WriteVarSetting, oldValue);
+                _tryCatch.Invoke<ShowType>(viewModel.WriteVarSetting, oldShowType);
             }
         }
     }
