@@ -20,11 +20,11 @@ namespace Garrovel.OscContinuousHost
         /// </summary>
         private unsafe void Release()
         {
-            CHostDialog* m_pDialog = this.m_pDialog;
-            if (null != m_pDialog)
+            CHostDialog* dialog = this.m_pDialog;
+            if (null != dialog)
             {
                 this.m_pDialog = null;
-                Module.DeleteHostDialog(m_pDialog);
+                Module.DeleteHostDialog(dialog);
             }
         }
     }

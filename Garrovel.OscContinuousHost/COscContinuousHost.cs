@@ -88,8 +88,8 @@ namespace Garrovel.OscContinuousHost
         /// </summary>
         public unsafe void DestroyWnd()
         {
-            CHostDialog* m_pDialog = this.m_pDialog;
-            if (m_pDialog != null && Module.IsWindow(*(int*)((byte*)m_pDialog + 32)) != 0)
+            CHostDialog* dialog = this.m_pDialog;
+            if (dialog != null && Module.IsWindow(*(int*)((byte*)dialog + 32)) != 0)
             {
                 Module.DestroyHostDialog(this.m_pDialog);
             }
@@ -124,9 +124,9 @@ namespace Garrovel.OscContinuousHost
         public unsafe int IsModuleOnline(ATL.CString* moduleGuid)
         {
             if (null == this.m_callback) return 0;
-            string moduleGuid2 = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
+            string guid = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
             int result;
-            if (!this.m_callback.IsModuleOnline(moduleGuid2))
+            if (!this.m_callback.IsModuleOnline(guid))
             {
                 result = 0;
             }
@@ -176,10 +176,10 @@ namespace Garrovel.OscContinuousHost
         {
             IOscContinuousCallback callback = this.m_callback;
             if (null == callback) return 0;
-            bool flag = callback.IsAutoSave();
+            bool isAutoSave = callback.IsAutoSave();
             GC.KeepAlive(this);
             int result;
-            if (!flag)
+            if (!isAutoSave)
             {
                 result = 0;
             }
@@ -205,30 +205,30 @@ namespace Garrovel.OscContinuousHost
 
         public unsafe void OnStartOsc()
         {
-            CHostDialog* m_pDialog = this.m_pDialog;
-            if (null != m_pDialog)
+            CHostDialog* dialog = this.m_pDialog;
+            if (null != dialog)
             {
-                Module.NotifyStartOsc(m_pDialog);
+                Module.NotifyStartOsc(dialog);
             }
             GC.KeepAlive(this);
         }
 
         public unsafe void OnStopOsc()
         {
-            CHostDialog* m_pDialog = this.m_pDialog;
-            if (null != m_pDialog)
+            CHostDialog* dialog = this.m_pDialog;
+            if (null != dialog)
             {
-                Module.NotifyStopOsc(m_pDialog);
+                Module.NotifyStopOsc(dialog);
             }
             GC.KeepAlive(this);
         }
 
         public unsafe void OnUserTypeChanged()
         {
-            CHostDialog* m_pDialog = this.m_pDialog;
-            if (null != m_pDialog)
+            CHostDialog* dialog = this.m_pDialog;
+            if (null != dialog)
             {
-                Module.NotifyUserTypeChanged(m_pDialog);
+                Module.NotifyUserTypeChanged(dialog);
             }
             GC.KeepAlive(this);
         }
@@ -339,8 +339,8 @@ namespace Garrovel.OscContinuousHost
             if (null == this.m_callback)
                 return null;
 
-            string moduleGuid2 = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
-            OscChannel oscChannel = this.m_callback.GetOscChannel(moduleGuid2, channelId);
+            string guid = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
+            OscChannel oscChannel = this.m_callback.GetOscChannel(guid, channelId);
             GC.KeepAlive(this);
 
             return oscChannel;
@@ -351,8 +351,8 @@ namespace Garrovel.OscContinuousHost
             // Six channels is the default when no callback answers.
             if (null == this.m_callback) return 6;
 
-            string moduleGuid2 = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
-            int maxChannelCount = this.m_callback.GetMaxChannelCount(moduleGuid2);
+            string guid = new string((char*)Module.GetString((ATL.CSimpleString*)moduleGuid));
+            int maxChannelCount = this.m_callback.GetMaxChannelCount(guid);
             GC.KeepAlive(this);
 
             return maxChannelCount;
