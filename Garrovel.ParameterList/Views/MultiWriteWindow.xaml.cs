@@ -18,7 +18,7 @@ namespace Garrovel.ParameterList.Views
     /// </summary>
     public partial class MultiWriteWindow : UILibrary.WindowBase, System.ComponentModel.INotifyPropertyChanged
     {
-        private ParameterListControlViewModel _listView;
+        private ParameterListControlViewModel _listViewModel;
         private IList<Variable> _variables;
         private string _multiWriteTB;
         public MultiWriteWindow()
@@ -34,7 +34,7 @@ namespace Garrovel.ParameterList.Views
         /// </summary>
         public void Init(ParameterListControlViewModel viewModel, IList<Variable> variables)
         {
-            _listView = viewModel;
+            _listViewModel = viewModel;
             _variables = variables;
         }
 
@@ -107,7 +107,7 @@ namespace Garrovel.ParameterList.Views
                         item.SettingValue = value;
                         writeData.Add(new Garrovel.ProjectData.ParamData() { Address = item.Address, Value = value });
                     }
-                    _listView.ParameterListManager.WriteParameter(writeData.ToArray());
+                    _listViewModel.ParameterListManager.WriteParameter(writeData.ToArray());
                     break;
                 // Cancel and any unknown parameter fall through to Close without changing a
                 // variable.

@@ -16,7 +16,7 @@ namespace Garrovel.ParameterList.Views
         /// Set only by InitUI. While it is null, SettingCommand ignores both buttons and the window
         /// stays open.
         /// </summary>
-        private ParameterListControlViewModel _listView;
+        private ParameterListControlViewModel _listViewModel;
 
         public ViewSettingWindow()
         {
@@ -42,22 +42,22 @@ namespace Garrovel.ParameterList.Views
             {
                 return;
             }
-            this._listView = viewModel;
+            this._listViewModel = viewModel;
             // IsShowAddress only drives the Address checkbox's visibility; it is read here but
             // never written back on OK.
-            this.IsShowAddress = this._listView.ColumnVisibleModel.IsShowAddress;
-            this.IsCheckedAddress = this._listView.ColumnVisibleModel.IsCheckedAddress;
-            this.ViewDataType = this._listView.ColumnVisibleModel.ViewDataType;
-            this.ViewShowType = this._listView.ColumnVisibleModel.ViewShowType;
-            this.ViewUnit = this._listView.ColumnVisibleModel.ViewUnit;
-            this.ViewMinimum = this._listView.ColumnVisibleModel.ViewMinimum;
-            this.ViewMaximum = this._listView.ColumnVisibleModel.ViewMaximum;
-            this.ViewDefaultValue = this._listView.ColumnVisibleModel.ViewDefaultValue;
-            this.ViewPrecision = this._listView.ColumnVisibleModel.ViewPrecision;
-            this.ViewModifiedType = this._listView.ColumnVisibleModel.ViewModifiedType;
-            this.ViewEditType = this._listView.ColumnVisibleModel.ViewEditType;
-            this.ViewOption = this._listView.ColumnVisibleModel.ViewOption;
-            this.ViewComment = this._listView.ColumnVisibleModel.ViewComment;
+            this.IsShowAddress = this._listViewModel.ColumnVisibleModel.IsShowAddress;
+            this.IsCheckedAddress = this._listViewModel.ColumnVisibleModel.IsCheckedAddress;
+            this.ViewDataType = this._listViewModel.ColumnVisibleModel.ViewDataType;
+            this.ViewShowType = this._listViewModel.ColumnVisibleModel.ViewShowType;
+            this.ViewUnit = this._listViewModel.ColumnVisibleModel.ViewUnit;
+            this.ViewMinimum = this._listViewModel.ColumnVisibleModel.ViewMinimum;
+            this.ViewMaximum = this._listViewModel.ColumnVisibleModel.ViewMaximum;
+            this.ViewDefaultValue = this._listViewModel.ColumnVisibleModel.ViewDefaultValue;
+            this.ViewPrecision = this._listViewModel.ColumnVisibleModel.ViewPrecision;
+            this.ViewModifiedType = this._listViewModel.ColumnVisibleModel.ViewModifiedType;
+            this.ViewEditType = this._listViewModel.ColumnVisibleModel.ViewEditType;
+            this.ViewOption = this._listViewModel.ColumnVisibleModel.ViewOption;
+            this.ViewComment = this._listViewModel.ColumnVisibleModel.ViewComment;
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace Garrovel.ParameterList.Views
                     {
                         return;
                     }
-                    if (this._listView == null ||
-                        this._listView.ColumnVisibleModel == null)
+                    if (this._listViewModel == null ||
+                        this._listViewModel.ColumnVisibleModel == null)
                     {
                         return;
                     }
@@ -95,59 +95,59 @@ namespace Garrovel.ParameterList.Views
                         case "sure":
                             // The list is emptied before the flags change, and SearchData below
                             // refills it using the new columns.
-                            this._listView.DataList.Clear();
+                            this._listViewModel.DataList.Clear();
                             // Each flag is written only when it differs, so ColumnVisibleModel
                             // setters run just for columns the user changed.
-                            if (!this._listView.ColumnVisibleModel.IsCheckedAddress.Equals(this.IsCheckedAddress))
+                            if (!this._listViewModel.ColumnVisibleModel.IsCheckedAddress.Equals(this.IsCheckedAddress))
                             {
-                                this._listView.ColumnVisibleModel.IsCheckedAddress = this.IsCheckedAddress;
+                                this._listViewModel.ColumnVisibleModel.IsCheckedAddress = this.IsCheckedAddress;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewDataType.Equals(this.ViewDataType))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewDataType.Equals(this.ViewDataType))
                             {
-                                this._listView.ColumnVisibleModel.ViewDataType = this.ViewDataType;
+                                this._listViewModel.ColumnVisibleModel.ViewDataType = this.ViewDataType;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewShowType.Equals(this.ViewShowType))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewShowType.Equals(this.ViewShowType))
                             {
-                                this._listView.ColumnVisibleModel.ViewShowType = this.ViewShowType;
+                                this._listViewModel.ColumnVisibleModel.ViewShowType = this.ViewShowType;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewUnit.Equals(this.ViewUnit))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewUnit.Equals(this.ViewUnit))
                             {
-                                this._listView.ColumnVisibleModel.ViewUnit = this.ViewUnit;
+                                this._listViewModel.ColumnVisibleModel.ViewUnit = this.ViewUnit;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewMinimum.Equals(this.ViewMinimum))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewMinimum.Equals(this.ViewMinimum))
                             {
-                                this._listView.ColumnVisibleModel.ViewMinimum = this.ViewMinimum;
+                                this._listViewModel.ColumnVisibleModel.ViewMinimum = this.ViewMinimum;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewMaximum.Equals(this.ViewMaximum))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewMaximum.Equals(this.ViewMaximum))
                             {
-                                this._listView.ColumnVisibleModel.ViewMaximum = this.ViewMaximum;
+                                this._listViewModel.ColumnVisibleModel.ViewMaximum = this.ViewMaximum;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewDefaultValue.Equals(this.ViewDefaultValue))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewDefaultValue.Equals(this.ViewDefaultValue))
                             {
-                                this._listView.ColumnVisibleModel.ViewDefaultValue = this.ViewDefaultValue;
+                                this._listViewModel.ColumnVisibleModel.ViewDefaultValue = this.ViewDefaultValue;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewPrecision.Equals(this.ViewPrecision))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewPrecision.Equals(this.ViewPrecision))
                             {
-                                this._listView.ColumnVisibleModel.ViewPrecision = this.ViewPrecision;
+                                this._listViewModel.ColumnVisibleModel.ViewPrecision = this.ViewPrecision;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewModifiedType.Equals(this.ViewModifiedType))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewModifiedType.Equals(this.ViewModifiedType))
                             {
-                                this._listView.ColumnVisibleModel.ViewModifiedType = this.ViewModifiedType;
+                                this._listViewModel.ColumnVisibleModel.ViewModifiedType = this.ViewModifiedType;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewEditType.Equals(this.ViewEditType))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewEditType.Equals(this.ViewEditType))
                             {
-                                this._listView.ColumnVisibleModel.ViewEditType = this.ViewEditType;
+                                this._listViewModel.ColumnVisibleModel.ViewEditType = this.ViewEditType;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewOption.Equals(this.ViewOption))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewOption.Equals(this.ViewOption))
                             {
-                                this._listView.ColumnVisibleModel.ViewOption = this.ViewOption;
+                                this._listViewModel.ColumnVisibleModel.ViewOption = this.ViewOption;
                             }
-                            if (!this._listView.ColumnVisibleModel.ViewComment.Equals(this.ViewComment))
+                            if (!this._listViewModel.ColumnVisibleModel.ViewComment.Equals(this.ViewComment))
                             {
-                                this._listView.ColumnVisibleModel.ViewComment = this.ViewComment;
+                                this._listViewModel.ColumnVisibleModel.ViewComment = this.ViewComment;
                             }
                             // Called once, after every flag has been applied.
-                            this._listView.SearchData();
+                            this._listViewModel.SearchData();
                             break;
                         case "cancel":
                             break;
