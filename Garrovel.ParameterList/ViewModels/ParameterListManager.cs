@@ -289,8 +289,7 @@ namespace Garrovel.ParameterList.ViewModels
             }
             else if (groupId.Equals(((int)ParameterListEnum.Modify).ToString()))
             {
-                var tmpData = _sysParameterList.Where(p => p.IsModified);
-                resultData.AddRange(tmpData);
+                resultData.AddRange(_sysParameterList.Where(p => p.IsModified));
             }
             else if (groupId.Equals(((int)ParameterListEnum.ALL).ToString()))
             {
@@ -302,10 +301,10 @@ namespace Garrovel.ParameterList.ViewModels
                 {
                     if(varGroup.Id.Equals(groupId))
                     {
-                        var dataTmp = FindFromSysGroup(varGroup.Id);
-                        if(dataTmp != null)
+                        var groupVariables = FindFromSysGroup(varGroup.Id);
+                        if(groupVariables != null)
                         {
-                            resultData.AddRange(dataTmp);
+                            resultData.AddRange(groupVariables);
                         }
                     }
                 });
@@ -313,10 +312,10 @@ namespace Garrovel.ParameterList.ViewModels
                 {
                     if (customVarGroup.Id.Equals(groupId))
                     {
-                        var dataTmp = FindFromCustomGroup(customVarGroup.Id);
-                        if (dataTmp != null)
+                        var groupVariables = FindFromCustomGroup(customVarGroup.Id);
+                        if (groupVariables != null)
                         {
-                            resultData.AddRange(dataTmp);
+                            resultData.AddRange(groupVariables);
                         }
                     }
                 });
@@ -344,11 +343,11 @@ namespace Garrovel.ParameterList.ViewModels
                 }
             }
             //1 过滤出只有父ID的参数
-            var childs = resultData.Where(p => !string.IsNullOrEmpty(p.Parameter.ParentParameterId)).ToList();
-            if (childs != null && childs.Any())
+            var children = resultData.Where(p => !string.IsNullOrEmpty(p.Parameter.ParentParameterId)).ToList();
+            if (children != null && children.Any())
             {
                 //2 过滤出只有父ID的参数中父ID
-                var parentIds = childs.Select(s => s.Parameter.ParentParameterId).Distinct();
+                var parentIds = children.Select(s => s.Parameter.ParentParameterId).Distinct();
 
                 //3 在总的参数集合中查询父ID的参数
                 var parents = _sysParameterList.Where(p => parentIds.Contains(p.Parameter.Id));
@@ -788,8 +787,8 @@ namespace Garrovel.ParameterList.ViewModels
                 return maxId.ToString();
             }
 
-            int lenth = maxId.ToString().Length;
-            return num.ToString().PadLeft(lenth, _prefix);
+            int length = maxId.ToString().Length;
+            return num.ToString().PadLeft(length, _prefix);
         }
 
         private static string CreateCustomGroupIdByNum(int num)
@@ -799,11 +798,11 @@ namespace Garrovel.ParameterList.ViewModels
 
         private static string CreateGroupId(ICollection<string> collection, int maxId)
         {
-            int lenth = maxId.ToString().Length;
+            int length = maxId.ToString().Length;
 
             if(collection == null || !collection.Any())
             {
-                return 0.ToString().PadLeft(lenth, _prefix);
+                return 0.ToString().PadLeft(length, _prefix);
             }
 
             // Max compares strings, which gives the numeric maximum only because every id is
@@ -820,7 +819,7 @@ namespace Garrovel.ParameterList.ViewModels
             else
             {
                 maxGroup++;
-                return maxGroup.ToString().PadLeft(lenth, _prefix);
+                return maxGroup.ToString().PadLeft(length, _prefix);
             }
         }
 
@@ -833,9 +832,9 @@ namespace Garrovel.ParameterList.ViewModels
         {
             return _varManager.GetVariableById(varId);
         }
-        public Variable GetVariableByParameterId(string ParameterId)
+        public Variable GetVariableByParameterId(string parameterId)
         {
-            return _varManager.GetVariableByParameterId(ParameterId);
+            return _varManager.GetVariableByParameterId(parameterId);
         }
 
         public string CreateCustomGroupId()
