@@ -43,7 +43,7 @@ namespace Garrovel.ParameterList.ViewModels
         private bool _isObject1Checked;
         private bool _isObject2Checked;
         private readonly SubscriptionToken _subscriptionToken;
-        private WindowBase _compareWindows;
+        private WindowBase _compareWindow;
 
         public ICommand GenreDropDownMenuItemCommand1 { get; }
         public ICommand GenreDropDownMenuItemCommand2 { get; }
@@ -168,7 +168,7 @@ namespace Garrovel.ParameterList.ViewModels
                     }
                     break;
                 case "cancel":
-                    _compareWindows.Close();
+                    _compareWindow.Close();
                     break;
                 default:
                     break;
@@ -196,7 +196,7 @@ namespace Garrovel.ParameterList.ViewModels
                 if (param != null)
                 {
                     _parameterListManager = param.Item1;
-                    _compareWindows = param.Item2;
+                    _compareWindow = param.Item2;
                     _listViewModel = param.Item3;
 
                     ParameterCompareModels.Clear();
@@ -278,19 +278,19 @@ namespace Garrovel.ParameterList.ViewModels
 
         private void InitDropDownButtonSource()
         {
-            var dicEntity1 = new DictionaryEntity
+            var currentFactoryEntity = new DictionaryEntity
             {
                 Id = CompareTypeEnum.CurrentFactory.ToString(),
                 Name = CompareTypeEnum.CurrentFactory.GetDescription(ParameterListEnumDescriptionHelper.GetCompareTypeEnumDescription)
             };
 
-            var dicEntity2 = new DictionaryEntity
+            var currentValueEntity = new DictionaryEntity
             {
                 Id = CompareTypeEnum.CurrentValue.ToString(),
                 Name = CompareTypeEnum.CurrentValue.GetDescription(ParameterListEnumDescriptionHelper.GetCompareTypeEnumDescription)
             };
 
-            var dicEntity3 = new DictionaryEntity
+            var parameterFileEntity = new DictionaryEntity
             {
                 Id = CompareTypeEnum.ParameterFile.ToString(),
                 Name = CompareTypeEnum.ParameterFile.GetDescription(ParameterListEnumDescriptionHelper.GetCompareTypeEnumDescription)
@@ -298,13 +298,13 @@ namespace Garrovel.ParameterList.ViewModels
 
             // Both drop-downs share the same three entity instances. The order here is the order
             // shown in both menus.
-            FirstCompareSource.Add(dicEntity1);
-            FirstCompareSource.Add(dicEntity2);
-            FirstCompareSource.Add(dicEntity3);
+            FirstCompareSource.Add(currentFactoryEntity);
+            FirstCompareSource.Add(currentValueEntity);
+            FirstCompareSource.Add(parameterFileEntity);
 
-            SecondCompareSource.Add(dicEntity1);
-            SecondCompareSource.Add(dicEntity2);
-            SecondCompareSource.Add(dicEntity3);
+            SecondCompareSource.Add(currentFactoryEntity);
+            SecondCompareSource.Add(currentValueEntity);
+            SecondCompareSource.Add(parameterFileEntity);
         }
 
         private void FirstSelected(string id)
@@ -477,23 +477,23 @@ namespace Garrovel.ParameterList.ViewModels
                 }
                 foreach (var variableGroup in _firstVarManager.Collection)
                 {
-                    foreach (var collection in variableGroup.Value.CollectionById)
+                    foreach (var entry in variableGroup.Value.CollectionById)
                     {
                         ParameterCompareModel parameterCompareModel = new ParameterCompareModel()
                         {
-                            Address = collection.Value.Address,
-                            ParameterCode1 = collection.Value.Parameter.GroupOrderNum,
-                            ParameterName1 = collection.Value.Parameter.Name,
-                            Unit = collection.Value.Parameter.Unit,
-                            Minimum = collection.Value.Parameter.Minimum,
-                            Maximum = collection.Value.Parameter.Maximum,
-                            DefaultValue = collection.Value.Parameter.DefaultValue,
-                            EditType = collection.Value.Parameter.EditType,
-                            Precision = collection.Value.Parameter.Precision,
-                            Option = collection.Value.Parameter.Option,
-                            EditOption = collection.Value.Parameter.EditOption
+                            Address = entry.Value.Address,
+                            ParameterCode1 = entry.Value.Parameter.GroupOrderNum,
+                            ParameterName1 = entry.Value.Parameter.Name,
+                            Unit = entry.Value.Parameter.Unit,
+                            Minimum = entry.Value.Parameter.Minimum,
+                            Maximum = entry.Value.Parameter.Maximum,
+                            DefaultValue = entry.Value.Parameter.DefaultValue,
+                            EditType = entry.Value.Parameter.EditType,
+                            Precision = entry.Value.Parameter.Precision,
+                            Option = entry.Value.Parameter.Option,
+                            EditOption = entry.Value.Parameter.EditOption
                         };
-                        parameterCompareModel.CompareValue1 = collection.Value.ShowValueConvert();
+                        parameterCompareModel.CompareValue1 = entry.Value.ShowValueConvert();
                         _compareResult.Add(parameterCompareModel);
                     }
                 }
@@ -556,14 +556,14 @@ namespace Garrovel.ParameterList.ViewModels
                 }
                 foreach (var variableGroup in _secondVarManager.Collection)
                 {
-                    foreach (var collection in variableGroup.Value.CollectionById)
+                    foreach (var entry in variableGroup.Value.CollectionById)
                     {
-                        var compareModel = _compareResult.Find(f => f.Address.Equals(collection.Value.Address));
+                        var compareModel = _compareResult.Find(f => f.Address.Equals(entry.Value.Address));
                         if (compareModel != null)
                         {
-                            compareModel.ParameterCode2 = collection.Value.Parameter.GroupOrderNum;
-                            compareModel.ParameterName2 = collection.Value.Parameter.Name;
-                            compareModel.CompareValue2 = collection.Value.ShowValueConvert();
+                            compareModel.ParameterCode2 = entry.Value.Parameter.GroupOrderNum;
+                            compareModel.ParameterName2 = entry.Value.Parameter.Name;
+                            compareModel.CompareValue2 = entry.Value.ShowValueConvert();
                         }
                     }
                 }
@@ -587,13 +587,13 @@ namespace Garrovel.ParameterList.ViewModels
                     return;
                 }
 
-                var widows = _container.Resolve<WindowBase>("ProgressWindow_List");
+                var progressWindow = _container.Resolve<WindowBase>("ProgressWindow_List");
                 _ea.GetEvent<ParamTransferEvent>().Publish(new ParamTransferEvent
                 {
-                    Data = new Tuple<string, ParameterListManager, ParameterCompareWindowViewModel, IList<uint>, WindowBase>(CommonHelper.UploadString, _parameterListManager, this, _compareResult.Select(x => x.Address).ToList(), widows),
+                    Data = new Tuple<string, ParameterListManager, ParameterCompareWindowViewModel, IList<uint>, WindowBase>(CommonHelper.UploadString, _parameterListManager, this, _compareResult.Select(x => x.Address).ToList(), progressWindow),
                     TransferType = TransferType.DeviceUpload
                 });
-                widows.ShowDialog();
+                progressWindow.ShowDialog();
                 UIUtility.TakeRunningValues(_listViewModel.DataList, _compareResult, IsObject1Checked, IsObject2Checked);
                 _tryCatch.Invoke(CompareCompleted);
             }

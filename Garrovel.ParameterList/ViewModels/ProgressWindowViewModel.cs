@@ -16,7 +16,7 @@ namespace Garrovel.ParameterList.ViewModels
         private readonly IEventAggregator _ea;
         private readonly SubscriptionToken _subscriptionToken;
         private readonly TryCatchHelper _tryCatch = new TryCatchHelper();
-        private ParameterListManager _uploading;
+        private ParameterListManager _uploadingManager;
         private string _message;
 
         public ProgressWindowViewModel(IEventAggregator ea)
@@ -48,15 +48,15 @@ namespace Garrovel.ParameterList.ViewModels
         /// </summary>
         public bool Upload(ParameterListManager manager, IList<uint> addresses)
         {
-            _uploading = manager;
+            _uploadingManager = manager;
             Result = manager.Upload(addresses);
-            _uploading = null;
+            _uploadingManager = null;
             return Result;
         }
 
         public void UnRegister()
         {
-            _uploading?.CancelUpload();
+            _uploadingManager?.CancelUpload();
             _ea.GetEvent<ParamTransferEvent>().Unsubscribe(_subscriptionToken);
         }
     }
