@@ -152,11 +152,10 @@ namespace Garrovel.ParameterList.ViewModels
                     case "add":
                         {
                             WindowBase selectedWindow = _container.Resolve<WindowBase>("SelectParameterWindow");
-                            var t = new Tuple<ParameterListManager, WindowBase>(_parameterListManager, selectedWindow);
                             // The dialog's view model must get the manager before ShowDialog,
                             // because ShowDialog blocks until the dialog closes. Its choices come
                             // back through the SelectParam subscription while it is open.
-                            _ea.GetEvent<ParamTransferEvent>().Publish(new ParamTransferEvent { Data = t, TransferType = TransferType.SelectOpen });
+                            _ea.GetEvent<ParamTransferEvent>().Publish(new ParamTransferEvent { Data = new Tuple<ParameterListManager, WindowBase>(_parameterListManager, selectedWindow), TransferType = TransferType.SelectOpen });
                             selectedWindow.ShowDialog();
                         }
                         break;

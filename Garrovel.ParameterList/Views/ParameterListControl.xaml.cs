@@ -92,7 +92,7 @@ namespace Garrovel.ParameterList.Views
                 var dataGridRow = e.Row;
                 // GetIndex is zero-based, so the header shows a 1-based number; the first row gets
                 // 1.
-                dataGridRow.Header = (dataGridRow.GetIndex()) + 1; // 换成顺序显示
+                dataGridRow.Header = dataGridRow.GetIndex() + 1; // 换成顺序显示
 
                 if (dataGridRow.Item is Variable variable)
                 {
@@ -345,9 +345,7 @@ namespace Garrovel.ParameterList.Views
         /// <param name="moduleGuid">模組代碼</param>
         public override void OnLoadPage(string moduleGuid)
         {
-            var resourceData = DataContext;
-
-            if (resourceData is ParameterListControlViewModel viewModel)
+            if (DataContext is ParameterListControlViewModel viewModel)
             {
                 // 先設定模組代碼，以利後續的API調用
                 viewModel.ModuleGuid = moduleGuid;
