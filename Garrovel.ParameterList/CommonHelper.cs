@@ -50,7 +50,7 @@ namespace Garrovel.ParameterList
         /// </summary>
         public static string ItemHeader_Add =   Translator.Translate("ParameterList_AddToCustomGroup");
         public static string ItemHeader_CreateArray = Translator.Translate("ParameterList_CreateArray");
-        public static string ItemHeader_Add_1 = Translator.Translate("ParameterList_AddCustomGroup");
+        public static string ItemHeader_AddCustomGroup = Translator.Translate("ParameterList_AddCustomGroup");
 
         //the header of the display type column, which the page compares with
         public static string ShowTypeHeader = Translator.Translate("ParameterList_ShowType");

@@ -74,9 +74,9 @@ namespace Garrovel.ParameterList
             {
                 return string.Empty;
             }
-            ParameterListEnum compareType = (ParameterListEnum)e;
+            ParameterListEnum parameterListType = (ParameterListEnum)e;
             string des = string.Empty;
-            switch (compareType)
+            switch (parameterListType)
             {
                 case ParameterListEnum.System:
                     des = Translator.Translate("ParameterListEnum_System");
