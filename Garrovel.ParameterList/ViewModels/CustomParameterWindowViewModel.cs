@@ -151,7 +151,7 @@ namespace Garrovel.ParameterList.ViewModels
                 {
                     case "add":
                         {
-                            WindowBase selectedWindow = _container.Resolve<WindowBase>("SelectParameterWindow");
+                            WindowBase selectedWindow = _container.Resolve<WindowBase>(CommonHelper.SelectParameterWindow);
                             // The dialog's view model must get the manager before ShowDialog,
                             // because ShowDialog blocks until the dialog closes. Its choices come
                             // back through the SelectParam subscription while it is open.

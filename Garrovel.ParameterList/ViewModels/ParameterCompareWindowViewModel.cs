@@ -141,7 +141,7 @@ namespace Garrovel.ParameterList.ViewModels
                     break;
                 case "save":
                     SaveFileDialog saveFileDialog = new SaveFileDialog();
-                    saveFileDialog.Filter = "Excel files(*.xlsx)|*.xlsx|All type files(*.*)|*.*";
+                    saveFileDialog.Filter = CommonHelper.FilterCompare;
                     bool? result = saveFileDialog.ShowDialog();
                     if (result.HasValue && result.Value)
                     {
@@ -330,7 +330,7 @@ namespace Garrovel.ParameterList.ViewModels
             if (id.Equals(CompareTypeEnum.ParameterFile.ToString()))
             {
                 var openFileDialog = new OpenFileDialog();
-                openFileDialog.Filter = "Excel files(*.xlsx)|*.xlsx|Json files(*.json)|*.json|Binary files(*.dat)|*.dat|All type files(*.*)|*.*";
+                openFileDialog.Filter = CommonHelper.Filter;
                 bool? result = openFileDialog.ShowDialog();
                 if (result.HasValue && result.Value)
                 {
@@ -389,7 +389,7 @@ namespace Garrovel.ParameterList.ViewModels
             if (id.Equals(CompareTypeEnum.ParameterFile.ToString()))
             {
                 var openFileDialog = new OpenFileDialog();
-                openFileDialog.Filter = "Excel files(*.xlsx)|*.xlsx|Json files(*.json)|*.json|Binary files(*.dat)|*.dat|All type files(*.*)|*.*";
+                openFileDialog.Filter = CommonHelper.Filter;
                 bool? result = openFileDialog.ShowDialog();
                 if (result.HasValue && result.Value)
                 {
@@ -587,7 +587,7 @@ namespace Garrovel.ParameterList.ViewModels
                     return;
                 }
 
-                var progressWindow = _container.Resolve<WindowBase>("ProgressWindow_List");
+                var progressWindow = _container.Resolve<WindowBase>(CommonHelper.ProgressWindow);
                 _ea.GetEvent<ParamTransferEvent>().Publish(new ParamTransferEvent
                 {
                     Data = new Tuple<string, ParameterListManager, ParameterCompareWindowViewModel, IList<uint>, WindowBase>(CommonHelper.UploadString, _parameterListManager, this, _compareResult.Select(x => x.Address).ToList(), progressWindow),

@@ -577,11 +577,11 @@ namespace Garrovel.ParameterList.ViewModels
             }
             // Restore is only attempted when the module defines the "RestoreDefaultValue" function
             // variable; writing 1 to it triggers the reset.
-            if(module.FunctionVariableManager.GetFunctionVariableById("RestoreDefaultValue") == null)
+            if(module.FunctionVariableManager.GetFunctionVariableById(Constant.RestoreDefaultValue) == null)
             {
                 return false;
             }
-            return _projectAgent.VarManagerAgent.WriteFunctionVar(_moduleGuid, "RestoreDefaultValue", 1d, false);
+            return _projectAgent.VarManagerAgent.WriteFunctionVar(_moduleGuid, Constant.RestoreDefaultValue, 1d, false);
         }
 
         public bool IsExpanded(string varId)
