@@ -1,7 +1,6 @@
 using Garrovel.ConfigData;
 using Garrovel.ProjectData;
 using Garrovel.ProjectEventAgent;
-using Garrovel.OscAnalyzerWrpper;
 using Garrovel.TriggerOsc.Models;
 using Garrovel.TriggerOsc.Views;
 using Garrovel.UILibrary;
