@@ -25,10 +25,10 @@ namespace Garrovel.TriggerOsc.ViewModels
 
         public ObservableCollection<TriggerDataInfoViewModel> TriggerDataInfoViewModels => _triggerDataInfoViewModels;
 
-        public void AddTriggerData(object triggerData1)
+        public void AddTriggerData(object data)
         {
             // Input that is not a TriggerData is ignored and uses up no number.
-            if (!(triggerData1 is TriggerData triggerData))
+            if (!(data is TriggerData triggerData))
             {
                 return;
             }

@@ -26,7 +26,7 @@ namespace Garrovel.TriggerOsc.ViewModels
 {
     public class TriggerParameterControlViewModel : ModuleDataContextBase, ITriggerDataEvent, IConnectionEvent, IUserTypeEvent
     {
-        private const int MessageBoxEventID = 1350;
+        private const int TriggerOscEventId = 1350;
 
         private readonly IContainerExtension _container;
         private readonly TriggerParamMessage _triggerParamMessage;
@@ -38,7 +38,7 @@ namespace Garrovel.TriggerOsc.ViewModels
         private ITriggerAgent _triggerOscAgent;
 
         private bool _isAutoRead;
-        private bool _isLoading;
+        private bool _isFinish;
         private bool _isReading;
         private bool _isStartUp;
         private double _preTriggerPercentage;
@@ -115,11 +115,11 @@ namespace Garrovel.TriggerOsc.ViewModels
             }
 
             OscConditionChannel.Clear();
-            OscChannel[] condChnnel = _triggerOscAgent.GetConditionChannel(ModuleGuid, userType);
+            OscChannel[] conditionChannels = _triggerOscAgent.GetConditionChannel(ModuleGuid, userType);
 
-            if (condChnnel != null)
+            if (conditionChannels != null)
             {
-                OscConditionChannel.AddRange(condChnnel);
+                OscConditionChannel.AddRange(conditionChannels);
             }
 
         }
@@ -205,10 +205,10 @@ namespace Garrovel.TriggerOsc.ViewModels
 
             //通道初始化
             //OscChannels
-            OscChannel[] channel = _triggerOscAgent.GetTriggerChannel(ModuleGuid, userType);
+            OscChannel[] triggerChannels = _triggerOscAgent.GetTriggerChannel(ModuleGuid, userType);
 
             //OscConditionChannel
-            OscChannel[] condChnnel = _triggerOscAgent.GetConditionChannel(ModuleGuid, userType);
+            OscChannel[] conditionChannels = _triggerOscAgent.GetConditionChannel(ModuleGuid, userType);
 
             // GetOscInfo is dereferenced directly here, unlike OnUserTypeChanged, which checks for
             // null.
@@ -219,14 +219,14 @@ namespace Garrovel.TriggerOsc.ViewModels
                 OscItemBases.AddRange(oscItems);
             }
 
-            if (channel != null)
+            if (triggerChannels != null)
             {
-                OscChannels.AddRange(channel);
+                OscChannels.AddRange(triggerChannels);
             }
 
-            if (condChnnel != null)
+            if (conditionChannels != null)
             {
-                OscConditionChannel.AddRange(condChnnel);
+                OscConditionChannel.AddRange(conditionChannels);
             }
 
             //条件触发逻辑关系
@@ -256,10 +256,10 @@ namespace Garrovel.TriggerOsc.ViewModels
 
             // Saved settings win. The defaults below apply only when no settings file loads for
             // this module.
-            TriggerInfo tInfo = this.GetModuleTriggerInfo(module);
-            if (tInfo != null)
+            TriggerInfo triggerInfo = this.GetModuleTriggerInfo(module);
+            if (triggerInfo != null)
             {
-                this.LoadTrigger(tInfo);
+                this.LoadTrigger(triggerInfo);
                 return;
             }
 
@@ -346,35 +346,35 @@ namespace Garrovel.TriggerOsc.ViewModels
 
             // The snapshot is taken before the condition channel list is rebuilt, so the old A/B
             // channel ids can be matched against the new list.
-            TriggerInfo ttInfo = GetTriggerInfo();
+            TriggerInfo triggerInfo = GetTriggerInfo();
 
             UserType userType = GetModuleUserType();
             Module module = ProjectAgentContainer.ProjectAgent.ModuleAgent.GetModule(ModuleGuid);
 
             if (null != module)
             {
-                module.TriggerInfo = ttInfo;
+                module.TriggerInfo = triggerInfo;
             }
 
-            OscChannel[] condChnnel = ProjectAgentContainer.ProjectAgent.TriggerOscAgent.GetConditionChannel(ModuleGuid, userType);
+            OscChannel[] conditionChannels = ProjectAgentContainer.ProjectAgent.TriggerOscAgent.GetConditionChannel(ModuleGuid, userType);
 
             OscConditionChannel.Clear();
-            if (condChnnel != null)
+            if (conditionChannels != null)
             {
-                OscConditionChannel.AddRange(condChnnel);
+                OscConditionChannel.AddRange(conditionChannels);
             }
 
             // Channel is read through ConditionA, which assumes ConditionCollection always
             // provides ConditionA and ConditionB objects.
-            if (ttInfo.ConditionCollection.ConditionA.Channel != null)
+            if (triggerInfo.ConditionCollection.ConditionA.Channel != null)
                 LeftTriggerObject =
-                OscConditionChannel.Where((m) => m.Id == ttInfo.ConditionCollection.ConditionA.Channel.Id).SingleOrDefault();
+                OscConditionChannel.Where((m) => m.Id == triggerInfo.ConditionCollection.ConditionA.Channel.Id).SingleOrDefault();
             if (LeftTriggerObject == null)
                 LeftTriggerObject = OscConditionChannel.FirstOrDefault();
 
-            if (ttInfo.ConditionCollection.ConditionB.Channel != null)
+            if (triggerInfo.ConditionCollection.ConditionB.Channel != null)
                 RightTriggerObject =
-                OscConditionChannel.Where((channel) => channel.Id == ttInfo.ConditionCollection.ConditionB.Channel.Id).SingleOrDefault();
+                OscConditionChannel.Where((channel) => channel.Id == triggerInfo.ConditionCollection.ConditionB.Channel.Id).SingleOrDefault();
             if (RightTriggerObject == null)
                 RightTriggerObject = OscConditionChannel.FirstOrDefault();
         }
@@ -895,10 +895,10 @@ namespace Garrovel.TriggerOsc.ViewModels
         /// </summary>
         private void Start()
         {
-            TriggerInfo ttInfo = GetTriggerInfo();
+            TriggerInfo triggerInfo = GetTriggerInfo();
             try
             {
-                if (!ProjectAgentContainer.ProjectAgent.TriggerOscAgent.Start(ModuleGuid, ttInfo))
+                if (!ProjectAgentContainer.ProjectAgent.TriggerOscAgent.Start(ModuleGuid, triggerInfo))
                 {
                     MessageBox.Show(Translator.Translate("TriggerOsc_StartFail"));
                     return;
@@ -1108,8 +1108,8 @@ namespace Garrovel.TriggerOsc.ViewModels
         /// </summary>
         public bool IsFinish
         {
-            get { return _isLoading; }
-            set { SetProperty(ref _isLoading, value); }
+            get { return _isFinish; }
+            set { SetProperty(ref _isFinish, value); }
         }
 
 
@@ -1124,7 +1124,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 SetProperty(ref _status, value);
                 // Every status change is also published as a notice for the main frame under this
                 // panel's event id.
-                MessageEvent eventArg = new MessageEvent { Message = _status, Type = EventType.Notice, ModuleGuid = ModuleGuid, EventID = MessageBoxEventID };
+                MessageEvent eventArg = new MessageEvent { Message = _status, Type = EventType.Notice, ModuleGuid = ModuleGuid, EventID = TriggerOscEventId };
                 _messageEvent.Publish(eventArg);
             }
         }
@@ -1140,7 +1140,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 SetProperty(ref _progress, value);
 
                 // Progress is published on a 0–100 scale.
-                ProgressBarEvent arg = new ProgressBarEvent { Value = _progress, MaxValue = 100, Type = EventType.Notice, ModuleGuid = ModuleGuid, EventID = MessageBoxEventID };
+                ProgressBarEvent arg = new ProgressBarEvent { Value = _progress, MaxValue = 100, Type = EventType.Notice, ModuleGuid = ModuleGuid, EventID = TriggerOscEventId };
                 _progressBarEvent.Publish(arg);
             }
         }
@@ -1156,7 +1156,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 SetProperty(ref _isAutoRead, value);
 
                 //发出事件
-                TriggerParamMessage eventArg = new TriggerParamMessage { Type = EventType.Request, EventID = MessageBoxEventID, ModuleGuid = ModuleGuid, IsAuto = value };
+                TriggerParamMessage eventArg = new TriggerParamMessage { Type = EventType.Request, EventID = TriggerOscEventId, ModuleGuid = ModuleGuid, IsAuto = value };
                 _triggerParamMessage.Publish(eventArg);
 
                 // Turning auto-read on while no read and no capture is in progress starts capture
@@ -1206,7 +1206,7 @@ namespace Garrovel.TriggerOsc.ViewModels
 
         public TriggerInfo GetTriggerInfo()
         {
-            TriggerInfo _triggerInfo = new TriggerInfo
+            TriggerInfo triggerInfo = new TriggerInfo
             {
                 PreTriggerPercentage = this.PreTriggerPercentage,
                 SamplingCoeff = this.SamplingCoeff,
@@ -1221,7 +1221,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             // stored as a default ConditionTypeInfo's Value.
             if (null != LeftTriggerObject)
             {
-                _triggerInfo.ConditionCollection.ConditionA = new ConditionObject
+                triggerInfo.ConditionCollection.ConditionA = new ConditionObject
                 {
                     Channel = LeftTriggerObject,
                     ThresholdValue = LeftThresholdValue,
@@ -1231,7 +1231,7 @@ namespace Garrovel.TriggerOsc.ViewModels
 
             if (null != RightTriggerObject)
             {
-                _triggerInfo.ConditionCollection.ConditionB = new ConditionObject
+                triggerInfo.ConditionCollection.ConditionB = new ConditionObject
                 {
                     Channel = RightTriggerObject,
                     ThresholdValue = RightThresholdValue,
@@ -1240,7 +1240,7 @@ namespace Garrovel.TriggerOsc.ViewModels
                 };
             }
 
-            return _triggerInfo;
+            return triggerInfo;
         }
 
         private void LoadTrigger(TriggerInfo triggerInfo)
