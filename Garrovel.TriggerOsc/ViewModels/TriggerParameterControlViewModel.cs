@@ -181,10 +181,7 @@ namespace Garrovel.TriggerOsc.ViewModels
             string triggerDir = Path.Combine(triggerRootDir, moduleGuid);
             string fileName = Path.Combine(triggerDir, "TriggerInfo.dat");
 
-            TriggerInfo triggerInfo = ProjectAgentContainer.ProjectAgent.TriggerOscAgent.LoadTriggerInfoFile(fileName);
-
-
-            return triggerInfo;
+            return ProjectAgentContainer.ProjectAgent.TriggerOscAgent.LoadTriggerInfoFile(fileName);
         }
 
         private void Initialize()
@@ -1077,7 +1074,7 @@ namespace Garrovel.TriggerOsc.ViewModels
         /// </summary>
         public double MinInterval
         {
-            get { return (double)_minInterval; }
+            get { return _minInterval; }
             set { OscParamSetProperty(ref _minInterval, value); }
         }
 

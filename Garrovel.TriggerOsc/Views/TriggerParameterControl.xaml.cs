@@ -24,7 +24,7 @@ namespace Garrovel.TriggerOsc.Views
         private void StackPanel_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             var item = sender as Grid;
-            var viewModel = (this.DataContext as TriggerParameterControlViewModel);
+            var viewModel = this.DataContext as TriggerParameterControlViewModel;
 
             (item.ContextMenu.Items[0] as MenuItem).Command = viewModel.TopMoveItemCommand;
             (item.ContextMenu.Items[1] as MenuItem).Command = viewModel.UpMoveItemCommand;
@@ -34,7 +34,7 @@ namespace Garrovel.TriggerOsc.Views
 
         private void soureList_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
         {
-            var viewModel = (this.DataContext as TriggerParameterControlViewModel);
+            var viewModel = this.DataContext as TriggerParameterControlViewModel;
             // Selection changes that arrive while no view model of this type is the DataContext
             // are ignored.
             if (viewModel != null)
