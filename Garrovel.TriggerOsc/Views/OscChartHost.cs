@@ -31,13 +31,13 @@ namespace Garrovel.TriggerOsc.Views
         /// </summary>
         private const int ID_FULLSCREEN = 1533;
 
-        internal const int WS_CHILD = 1073741824;
-        internal const int WS_VISIBLE = 268435456;
+        internal const int WS_CHILD = 0x40000000;
+        internal const int WS_VISIBLE = 0x10000000;
         internal const int LBS_NOTIFY = 1;
         internal const int HOST_ID = 2;
         internal const int LISTBOX_ID = 1;
-        internal const int WS_VSCROLL = 2097152;
-        internal const int WS_BORDER = 8388608;
+        internal const int WS_VSCROLL = 0x00200000;
+        internal const int WS_BORDER = 0x00800000;
 
         private readonly string _moduleGuid;
         private IntPtr _hwndControl;
