@@ -92,7 +92,7 @@ namespace Garrovel.MotorParam.Views
             {
                 try
                 {
-                    var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, "MotorEncoderStatus");
+                    var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, Constant.MotorEncoderStatus);
                     if (encodeFunc == null)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
@@ -107,7 +107,7 @@ namespace Garrovel.MotorParam.Views
                     double totalProgress = 0d;
                     while (encodeFunc.Value != EncoderRwStatus.Success && timerCount > 0)
                     {
-                        _ = _projectAgent.VarManagerAgent.ReadFunctionVar(moduleGuid, "MotorEncoderStatus", false);
+                        _ = _projectAgent.VarManagerAgent.ReadFunctionVar(moduleGuid, Constant.MotorEncoderStatus, false);
                         Thread.Sleep(_progress_timer);
                         timerCount -= _progress_timer;
 
@@ -203,7 +203,7 @@ namespace Garrovel.MotorParam.Views
                         Thread.Sleep(_progress_timer);
                     }
                     //下载完成发命令
-                    var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, "MotorEncoderStatus");
+                    var encodeFunc = _projectAgent.VarManagerAgent.GetFunctionVariable(moduleGuid, Constant.MotorEncoderStatus);
                     if (encodeFunc == null)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
@@ -220,7 +220,7 @@ namespace Garrovel.MotorParam.Views
                     int timerCount = _max_timer;
                     while (encodeFunc.Value != EncoderRwStatus.Success && timerCount > 0)
                     {
-                        _ = _projectAgent.VarManagerAgent.ReadFunctionVar(moduleGuid, "MotorEncoderStatus", false);
+                        _ = _projectAgent.VarManagerAgent.ReadFunctionVar(moduleGuid, Constant.MotorEncoderStatus, false);
                         Thread.Sleep(_progress_timer);
                         timerCount -= _progress_timer;
 
