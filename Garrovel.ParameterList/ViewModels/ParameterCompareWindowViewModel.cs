@@ -1,5 +1,4 @@
 using Garrovel.CommonLibrary;
-using Garrovel.ParameterList.Common;
 using Garrovel.ParameterList.Model;
 using Garrovel.ParameterList.Views;
 using Garrovel.ProjectData;
