@@ -8,7 +8,7 @@ namespace Garrovel.BlackBoxAgent
     /// </summary>
     class ReadDataTask : ThreadPoolTask
     {
-        protected override void OnExcute()
+        protected override void OnExecute()
         {
             var agent = this.GetData() as BlackBoxAgentImpl;
             if (agent != null)

@@ -7,7 +7,7 @@ namespace Garrovel.BlackBoxAgent
     /// </summary>
     class ReadFileIndexTask : ThreadPoolTask
     {
-        protected override void OnExcute()
+        protected override void OnExecute()
         {
             BlackBoxAgentImpl blackBoxAgent = GetData() as BlackBoxAgentImpl;
             if (blackBoxAgent != null)

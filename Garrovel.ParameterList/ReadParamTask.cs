@@ -5,7 +5,7 @@ namespace Garrovel.ParameterList
 {
     internal class ReadParamTask : ThreadPoolTask
     {
-        protected override void OnExcute()
+        protected override void OnExecute()
         {
             // The task's data is expected to be the parameter list view model; any other data
             // makes the task do nothing.

@@ -3,7 +3,7 @@ using System.Threading;
 namespace Garrovel.CommonLibrary
 {
     /// <summary>
-    /// A task whose body, OnExcute, runs on its own thread: after each time interval, once per
+    /// A task whose body, OnExecute, runs on its own thread: after each time interval, once per
     /// Start(false), or over and over with Start(true) until Stop.
     /// </summary>
     public abstract class ThreadPoolTask
@@ -14,7 +14,7 @@ namespace Garrovel.CommonLibrary
         private Thread _thread;
         private volatile bool _stopped;
 
-        protected abstract void OnExcute();
+        protected abstract void OnExecute();
 
         public void SetData(object data) => _data = data;
 
@@ -33,7 +33,7 @@ namespace Garrovel.CommonLibrary
                 {
                     Thread.Sleep(_timeInterval);
                     if (_stopped) return;
-                    OnExcute();
+                    OnExecute();
                 }
                 while (isLoop && !_stopped);
             })

@@ -279,7 +279,7 @@ namespace Garrovel.EthercatCommunicationParam.ViewModels
                 _viewModel = viewModel;
             }
 
-            protected override void OnExcute()
+            protected override void OnExecute()
             {
                 _viewModel.OnExecuteReadParam();
             }
